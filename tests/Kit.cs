@@ -22,7 +22,6 @@ public class Kit : IDisposable
 
     public Kit(int bytes)
     {
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
         File.Delete("userdata.ini");
         File.Delete("motiondata.ini");
         this.bytes = bytes;
@@ -109,8 +108,12 @@ public class Kit : IDisposable
     {
         var icons = Field<Control[]>(form, "selectIcon");
         for (int i = 0; i < types.Length; i++)
-            for (int n = 0; n < 5 && Field<int>(icons[i], "selected") != types[i]; n++)
-                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icons[i], new object[] { EventArgs.Empty });
+            for (int n = 0; n < 5 && Field<int>(icons[i], "selected") != types[i]; n++) ClickIcon(icons[i]);
+    }
+
+    public static void ClickIcon(Control icon)
+    {
+        typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, new object[] { EventArgs.Empty });
     }
 
     public static T Field<T>(object o, string name)
@@ -172,6 +175,7 @@ public class Kit : IDisposable
 
     static Kit()
     {
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
         var ui = new Thread(() => { foreach (var body in work.GetConsumingEnumerable()) body(); });
         ui.IsBackground = true;
         ui.SetApartmentState(ApartmentState.STA);

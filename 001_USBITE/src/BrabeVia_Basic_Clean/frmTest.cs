@@ -500,6 +500,7 @@ namespace BrabeVia
                 this.richtxtLog.AppendText("Drive Mode Setted...\r\n");
             }
 
+            waitUntilEnable(frmMain.btnOP);
             frmMain.btnOP.PerformClick();
             if (waitUntilResponse(0, 1, 8) == false)
             {
@@ -586,6 +587,7 @@ namespace BrabeVia
 
             this.richtxtLog.AppendText("Changed to Safe OP Mode...\r\n");
 
+            waitUntilEnable(frmMain.btnOP);
             frmMain.btnOP.PerformClick();
             Thread.Sleep(100);
             Application.DoEvents();
