@@ -23,8 +23,8 @@ namespace BrabeVia
             labNum.TextAlign = ContentAlignment.MiddleCenter;
             labNum.Font = new Font(Font.FontFamily, 7F);
             Controls.Add(labNum);
-            SetStyle(ControlStyles.StandardDoubleClick, false); // every click steps the type
             Click += select_Click;
+            DoubleClick += select_Click; // a quick second click steps the type too
         }
 
         /// <summary>
