@@ -12,7 +12,7 @@ using Xunit;
 
 /// <summary>
 /// Drives one of the two frmITE programs as a user does, against the device stand-in:
-/// USBITE (12-byte frames) or CMD (16-byte frames). Each test runs on its own STA thread.
+/// USBITE (12-byte frames) or CMD (16-byte frames). Tests run their bodies through Sta.
 /// </summary>
 public class Kit : IDisposable
 {
@@ -26,19 +26,21 @@ public class Kit : IDisposable
         File.Delete("motiondata.ini");
         this.bytes = bytes;
         sdoSlot = bytes == 12 ? 41 : 31;
-        form = Start(Program());
+        Open();
     }
 
-    Form Program()
+    /// <summary>Starts the program and waits until it is shown: Form1_Shown loads the settings and logs "Closed".</summary>
+    void Open()
     {
-        return bytes == 12 ? (Form)new usbite::BrabeVia.frmITE() : new cmd::BrabeVia.frmITE();
+        form = Start(bytes == 12 ? (Form)new usbite::BrabeVia.frmITE() : new cmd::BrabeVia.frmITE());
+        WaitLog("Closed");
     }
 
     /// <summary>Closes the program and starts it again in the same folder.</summary>
     public void Restart()
     {
         Dispose();
-        form = Start(Program());
+        Open();
     }
 
     public static Form Start(Form f)

@@ -71,8 +71,10 @@ public class USBITETests
     {
         File.Delete("userdata.ini");
         var test = Kit.Start(new basic::BrabeVia.frmTest());
+        var main = Kit.Field<Form>(test, "frmMain");
+        Kit.Wait(() => Kit.Field<RichTextBox>(main, "richtxtLog").Text.Contains("Closed"), "frmITE shown");
         // the operator sets the simulated bus on frmITE: one drive, then the end of the chain
-        Kit.Topology(Kit.Field<Form>(test, "frmMain"), 0, Kit.None);
+        Kit.Topology(main, 0, Kit.None);
         var items = Kit.Field<DataTable>(test, "testItems");
         items.Rows[1]["Selected"] = true;
         Kit.Field<Button>(test, "btnStart").PerformClick();
