@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -26,7 +27,8 @@ public class FrmITETests
         }
     });
 
-    [Theory, InlineData(12), InlineData(16)]
+    // USBITE's topology and Set Axis: RulesTests.IconsStepTheTypesAndSetAxisSendsTheTopologyOfEveryGroup
+    [Theory, InlineData(16)]
     public void SetAxisLogsTheClickedTopologyAndTheSlavesFound(int bytes) => Kit.Sta(() =>
     {
         using (var kit = new Kit(bytes))
@@ -85,17 +87,25 @@ public class FrmITETests
     });
 
     [Theory, InlineData(12), InlineData(16)]
-    public void ServoOnAndOffSetTheStatusword(int bytes) => Kit.Sta(() =>
+    public void ServoOnGoesToAllSlavesOneSlaveOrAllOfAKind(int bytes) => Kit.Sta(() =>
     {
         using (var kit = new Kit(bytes))
         {
             kit.OP();
+            var slaves = kit.Get<ComboBox>("cbSlave2");
+            Func<string> servo = () => string.Concat(Enumerable.Range(1, 4).Select(i => (kit.Resp(i)[1] & 7) == 7 ? "1" : "0"));
+            slaves.SelectedItem = "4 (Step)";
             kit.Click("btnServoOn");
-            kit.WaitView("[1] Statusword=0x407");
-            kit.WaitView("[4] Statusword=0x407");
+            Kit.Wait(() => servo() == "0001", "servo on of slave 4");
+            slaves.SelectedItem = "All Drive";
+            kit.Click("btnServoOn");
+            Kit.Wait(() => servo() == "1001", "servo on of the drives");
+            slaves.SelectedItem = "All Slaves";
+            kit.Click("btnServoOn");
+            Kit.Wait(() => servo() == "1011", "servo on of all but the IO slave");
+            slaves.SelectedItem = "All HSP";
             kit.Click("btnServoOff");
-            kit.WaitView("[1] Statusword=0x400");
-            kit.WaitLog("All Slaves Servo off");
+            Kit.Wait(() => servo() == "1001", "servo off of the HSP slave");
         }
     });
 

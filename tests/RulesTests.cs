@@ -62,32 +62,10 @@ public class RulesTests
             Assert.False(icons[8].Enabled);
             kit.Click("btnSetAxis");
             kit.WaitLog("32 drive, 3 IO, 2 HSP and 2 Step.");
+            kit.WaitLog("4 slaves found.");
             Assert.Equal(new uint[] { 0x3210, 0x21, 0x13, 0, 0 }, kit.Get<uint[]>("Topology"));
             group.SelectedIndex = 0;
             Assert.Equal(Kit.None, Kit.Field<int>(icons[4], "selected"));
-        }
-    });
-
-    [Theory, InlineData(12), InlineData(16)]
-    public void ServoOnGoesToAllSlavesOneSlaveOrAllOfAKind(int bytes) => Kit.Sta(() =>
-    {
-        using (var kit = new Kit(bytes))
-        {
-            kit.OP();
-            var slaves = kit.Get<ComboBox>("cbSlave2");
-            Func<string> servo = () => string.Concat(Enumerable.Range(1, 4).Select(i => (kit.Resp(i)[1] & 7) == 7 ? "1" : "0"));
-            slaves.SelectedItem = "4 (Step)";
-            kit.Click("btnServoOn");
-            Kit.Wait(() => servo() == "0001", "servo on of slave 4");
-            slaves.SelectedItem = "All Drive";
-            kit.Click("btnServoOn");
-            Kit.Wait(() => servo() == "1001", "servo on of the drives");
-            slaves.SelectedItem = "All Slaves";
-            kit.Click("btnServoOn");
-            Kit.Wait(() => servo() == "1011", "servo on of all but the IO slave");
-            slaves.SelectedItem = "All HSP";
-            kit.Click("btnServoOff");
-            Kit.Wait(() => servo() == "1001", "servo off of the HSP slave");
         }
     });
 
