@@ -86,7 +86,8 @@ static void masterCommand(const unsigned char *f)
         masterResult = BUS_SLAVES;
         break;
     case 0x04: crcFlags = data1; break;   /* takes effect at the next reboot */
-    case 0x22: masterIO = data1;          /* fall through: the inputs are wired to the outputs */
+    case 0x22: masterIO = data1;          /* the inputs are wired to the outputs */
+        /* fall through */
     case 0x21: masterResult = masterIO; break;
     case 0xF0: masterResult = KIT_VERSION; break;
     }
@@ -135,7 +136,8 @@ static void sdoCommand(const unsigned char *f)
     sdoParm = parm;
     sdoIndex = get32(f + 4);
     if (cmd == 0x08) {
-        if (s && object(s, sdoIndex)) *object(s, sdoIndex) = value;
+        unsigned *kept = s ? object(s, sdoIndex) : 0;
+        if (kept) *kept = value;
         else if (s && s->objects < SDO_OBJECTS) {
             s->key[s->objects] = sdoIndex;
             s->value[s->objects++] = value;
