@@ -1,3 +1,4 @@
+extern alias cmd;
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -34,9 +35,13 @@ public class FrmITETests
         using (var kit = new Kit(bytes))
         {
             kit.PreOP(0, 1, 2, 3, Kit.None);
+            kit.Get<int[]>("slaveTypeSelected")[24] = 1; // slave 25 an IO slave, as userdata.ini can set it
             kit.Click("btnSetAxis");
-            kit.WaitLog(Drives(bytes) + " drive, 1 IO, 1 HSP and 1 Step.");
+            kit.WaitLog(Drives(bytes) - 1 + " drive, 2 IO, 1 HSP and 1 Step.");
             kit.WaitLog("4 slaves found.");
+            // the last topology word sent is the fourth, slaves 25-32
+            Assert.Equal(3, cmd::BrabeVia.ECMUSB.cmdData[0].Parm & 0xFF);
+            Assert.Equal(1u, cmd::BrabeVia.ECMUSB.cmdData[0].Data1);
         }
     });
 
@@ -137,6 +142,37 @@ public class FrmITETests
             Assert.True(stopped > 5000);
             Kit.Pump(1000);
             Assert.Equal(stopped, kit.Resp(1)[2]);
+
+            var mode = kit.Get<ComboBox>("cmbDriveMode");
+            mode.SelectedIndex = 2;
+            kit.Click("btnDriveMode");
+            int ticks = 0;
+            untick = new Timer { Interval = 50 };
+            untick.Tick += delegate { if (++ticks == 5) cont.Checked = false; };
+            untick.Start();
+            cont.Checked = true;
+            untick.Dispose();
+            Assert.Equal(0x17u, kit.Resp(1)[0]);
+
+            // continuous CSV moves by the velocity each cycle, and a disconnect stops it
+            mode.SelectedIndex = 1;
+            kit.Click("btnDriveMode");
+            int moved = 0;
+            ticks = 0;
+            var disconnect = new Timer { Interval = 50 };
+            disconnect.Tick += delegate
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (box != null) box.Close();
+                moved = Math.Max(moved, (int)(kit.Resp(1)[2] - stopped));
+                if (cont.Checked && (moved > 1000000 || ++ticks == 100)) kit.Click("btnDisConn");
+            };
+            disconnect.Start();
+            cont.Checked = true;
+            disconnect.Dispose();
+            kit.WaitLog("Closed");
+            Assert.True(moved > 1000000);
+            Assert.True(kit.Get<Button>("btnConnect").Enabled);
         }
     });
 
@@ -158,6 +194,19 @@ public class FrmITETests
             Kit.Wait(() => kit.Log.Split('\n').Count(l => l.Contains("Go home finish.")) == 2, "the second homing");
             kit.WaitView("[1] Position=3000\r");
             kit.WaitView("[4] Position=3000\r");
+
+            Assert.Equal("Input value error", Kit.Box(() => { kit.Set("txtHomeOffset", "x"); kit.Click("btnGoHome"); }));
+            Assert.True(kit.Get<Button>("btnGoHome").Enabled);
+            kit.Get<RadioButton>("rbCmd").Checked = true;
+            Kit.Wait(() => kit.Text("txtSDO").StartsWith("[" + kit.sdoSlot + "] CMD=0x0\r"), "no SDO command left");
+            kit.Get<RadioButton>("rbResp").Checked = true;
+
+            kit.Set("txtHomeOffset", "-3000");
+            kit.Get<ComboBox>("cbSlave2").SelectedItem = "All HSP";
+            kit.Click("btnGoHome");
+            Kit.Wait(() => (kit.Resp(3)[1] & 0x400) == 0, "homing of the HSP slave");
+            Assert.Equal(0x400u, kit.Resp(1)[1] & 0x400);
+            Assert.Equal(0x400u, kit.Resp(4)[1] & 0x400);
         }
     });
 

@@ -94,6 +94,13 @@ public class RulesTests
         var posCmd = Kit.Field<int[,]>(motion, "PosCmd");
         Assert.Equal(20005, Enumerable.Range(0, posCmd.GetLength(1)).Sum(i => posCmd[0, i]));
 
+        // group 1 unused: no times and no target speed
+        foreach (var name in new[] { "txtTarget11", "txtAccTime11", "txtConstTime11", "txtAccTime12", "txtConstTime12", "txtAccTime13", "txtPulse1" }) text(name).Text = "0";
+        count.PerformClick();
+        Assert.Equal("0", text("txtConstTime11").Text);
+        posCmd = Kit.Field<int[,]>(motion, "PosCmd");
+        Assert.Equal(20005, Enumerable.Range(0, posCmd.GetLength(1)).Sum(i => posCmd[0, i]));
+
         text("txtPulse3").Text = "-50000";
         Assert.Equal("Under the condition, the target speed 3 cannot be reached.", Kit.Box(() => count.PerformClick()));
         motion.Dispose();

@@ -52,6 +52,11 @@ public class USBITETests
             untick.Dispose();
             Kit.Wait(() => kit.Resp(1)[2] >= 20000 && kit.Resp(1)[2] % 10000 == 0, "the profile sent twice or more");
             Assert.Equal(0u, kit.Resp(4)[2]);
+            // in CSV the profile goes out as velocities
+            kit.Get<ComboBox>("cmbDriveMode").SelectedIndex = 1;
+            kit.Click("btnDriveMode");
+            Kit.Field<Button>(motion, "btnStart").PerformClick();
+            Kit.Wait(() => kit.Resp(1)[0] == 0x16, "the CSV command at slave 1");
 
             Kit.Field<TextBox>(motion, "txtTarget11").Text = "20";
             Kit.Field<Button>(motion, "btnQuit").PerformClick();
@@ -77,8 +82,28 @@ public class USBITETests
         Kit.Topology(main, 0, Kit.None);
         var items = Kit.Field<DataTable>(test, "testItems");
         items.Rows[1]["Selected"] = true;
-        Kit.Field<Button>(test, "btnStart").PerformClick();
+        var start = Kit.Field<Button>(test, "btnStart");
 
+        // the operator aborts the second homing: it ends away from the offset, and the item fails
+        var abort = new Timer { Interval = 100 };
+        abort.Tick += delegate
+        {
+            if (Kit.Field<RichTextBox>(main, "richtxtLog").Text.Contains("Set home mode = 33") && (basic::BrabeVia.ECMUSB.respData[1].Parm & 0x400) == 0)
+            {
+                abort.Stop();
+                Kit.Field<Button>(main, "btnAbortHome").PerformClick();
+            }
+        };
+        abort.Start();
+        start.PerformClick();
+        abort.Dispose();
+        Assert.Contains("Home Offset error.", Kit.Field<RichTextBox>(test, "richtxtLog").Text);
+        Assert.Contains("Disconnection...Test Fail", Kit.Field<RichTextBox>(test, "richtxtLog").Text);
+        Assert.Equal("Fail", items.Rows[1]["Result"]);
+
+        Kit.Field<RichTextBox>(test, "richtxtLog").Clear();
+        Kit.Pump(1000);
+        start.PerformClick();
         var log = Kit.Field<RichTextBox>(test, "richtxtLog").Text;
         Assert.Contains("Go Home Mode 33, offset -3000 success", log);
         Assert.Contains("Send 20000 pulse. Move 20000 pulse...", log);

@@ -28,7 +28,7 @@ namespace BrabeVia
                 c.Left = Convert.ToInt32(Convert.ToDouble(c.Left) * sizeX);
                 if (c is Label || c is TextBox || c is ComboBox)
                 {
-                    c.Font = new Font(c.Font.FontFamily, c.Font.SizeInPoints * Convert.ToSingle(sizeX)* Convert.ToSingle(sizeY));
+                    c.Font = new Font(c.Font.FontFamily, c.Font.SizeInPoints * Convert.ToSingle(Math.Min(sizeX, sizeY)));
                     if(!(c is Label))
                         c.Width = Convert.ToInt32(Convert.ToDouble(c.Width) * sizeX);
                 }

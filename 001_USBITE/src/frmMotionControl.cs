@@ -301,7 +301,7 @@ namespace BrabeVia
                 target_1_count += slave_1_Cmd1[counter++];
             }
 
-            slave_1_Cmd1[counter - 1] = 0;
+            if (counter > 0) slave_1_Cmd1[counter - 1] = 0;
 
 
             counter = 0;
@@ -375,7 +375,7 @@ namespace BrabeVia
                 target_2_count += slave_2_Cmd1[counter++];
             }
 
-            slave_2_Cmd1[counter - 1] = 0;
+            if (counter > 0) slave_2_Cmd1[counter - 1] = 0;
 
             counter = 0;
             tmp = 0;
@@ -448,7 +448,7 @@ namespace BrabeVia
                 target_3_count += slave_3_Cmd1[counter++];
             }
 
-            slave_3_Cmd1[counter - 1] = 0;
+            if (counter > 0) slave_3_Cmd1[counter - 1] = 0;
 
             if (rbTime.Checked == true)
             {
@@ -463,15 +463,15 @@ namespace BrabeVia
                 {
                     long total;
 
-                    total = (int.Parse(txtPulse1.Text) - (target_1_count - int.Parse(txtConstTime11.Text) * int.Parse(txtTarget11.Text))) / int.Parse(txtTarget11.Text);
+                    total = int.Parse(txtTarget11.Text) == 0 ? 0 : (int.Parse(txtPulse1.Text) - (target_1_count - int.Parse(txtConstTime11.Text) * int.Parse(txtTarget11.Text))) / int.Parse(txtTarget11.Text);
                     total = total < 0 ? 0 : total;
                     txtConstTime11.Text = total.ToString();
 
-                    total = (int.Parse(txtPulse2.Text) - (target_2_count - int.Parse(txtConstTime21.Text) * int.Parse(txtTarget21.Text))) / int.Parse(txtTarget21.Text);
+                    total = int.Parse(txtTarget21.Text) == 0 ? 0 : (int.Parse(txtPulse2.Text) - (target_2_count - int.Parse(txtConstTime21.Text) * int.Parse(txtTarget21.Text))) / int.Parse(txtTarget21.Text);
                     total = total < 0 ? 0 : total;
                     txtConstTime21.Text = total.ToString();
 
-                    total = (int.Parse(txtPulse3.Text) - (target_3_count - int.Parse(txtConstTime31.Text) * int.Parse(txtTarget31.Text))) / int.Parse(txtTarget31.Text);
+                    total = int.Parse(txtTarget31.Text) == 0 ? 0 : (int.Parse(txtPulse3.Text) - (target_3_count - int.Parse(txtConstTime31.Text) * int.Parse(txtTarget31.Text))) / int.Parse(txtTarget31.Text);
                     total = total < 0 ? 0 : total;
                     txtConstTime31.Text = total.ToString();
 

@@ -154,6 +154,7 @@ namespace BrabeVia
             uint currentPos;
 
             this.richtxtLog.AppendText("Basic Test started...\r\n");
+            dr["Result"] = "";
 
             if ((frmMain == null) || (frmMain.IsDisposed == true))
             {
@@ -356,7 +357,10 @@ namespace BrabeVia
             if (ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 == 3000)
                 this.richtxtLog.AppendText("Go Home Mode 35, offset -3000 success \r\n");
             else
+            {
                 failReason("Home Offset error.", Color.Red);
+                dr["Result"] = "Fail";
+            }
 
             Thread.Sleep(500);
 
@@ -381,7 +385,10 @@ namespace BrabeVia
             this.richtxtLog.AppendText("Move form " + currentPos.ToString() + " to " + ECMUSB.respData[frmMain.DriveSlaves[0]].Data1.ToString() + "...\r\n");
             this.richtxtLog.AppendText("Send 20000 pulse. Move " + (ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 - currentPos).ToString() + " pulse...\r\n");
             if ((ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 - currentPos) < 19998)
+            {
                 failReason("Warning! The drive may lose the pulse...", Color.Red);
+                dr["Result"] = "Fail";
+            }
 
             frmMain.btnServoOff.PerformClick();
 
@@ -413,8 +420,8 @@ namespace BrabeVia
 
             this.richtxtLog.AppendText("Changed to Init Mode...\r\n");
             frmMain.btnDisConn.PerformClick();
-            richtxtLog.AppendText("Disconnection...Test OK\r\n");
-            dr["Result"] = "OK";
+            if ((string)dr["Result"] != "Fail") dr["Result"] = "OK";
+            richtxtLog.AppendText("Disconnection...Test " + dr["Result"] + "\r\n");
         }
 
         private void testAll(DataRow dr)
@@ -422,6 +429,7 @@ namespace BrabeVia
             uint currentPos;
 
             this.richtxtLog.AppendText("All Test started...\r\n");
+            dr["Result"] = "";
 
             if ((frmMain == null) || (frmMain.IsDisposed == true))
             {
@@ -459,6 +467,7 @@ namespace BrabeVia
             ECMUSB.ECMUSBWriteTest();
             Thread.Sleep(500);
 
+            waitUntilEnable(frmMain.btnSetAxis);
             frmMain.btnSetAxis.PerformClick();
 
             if (waitUntilResponse(0, 0, 2) == false)
@@ -570,7 +579,10 @@ namespace BrabeVia
             if (ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 == 3000)
                 this.richtxtLog.AppendText("Go Home Mode 33, offset -3000 success \r\n");
             else
+            {
                 failReason("Home Offset error.", Color.Red);
+                dr["Result"] = "Fail";
+            }
             Thread.Sleep(500);
             Application.DoEvents();
 
@@ -651,7 +663,10 @@ namespace BrabeVia
             this.richtxtLog.AppendText("Move form " + currentPos.ToString() + " to " + ECMUSB.respData[frmMain.DriveSlaves[0]].Data1.ToString() + "...\r\n");
             this.richtxtLog.AppendText("Send 20000 pulse. Move " + (ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 - currentPos).ToString() + " pulse...\r\n");
             if ((ECMUSB.respData[frmMain.DriveSlaves[0]].Data1 - currentPos) < 19998)
+            {
                 failReason("Warning! The drive may lose the pulse...", Color.Red);
+                dr["Result"] = "Fail";
+            }
 
             frmMain.btnServoOff.PerformClick();
 
@@ -683,8 +698,8 @@ namespace BrabeVia
 
             this.richtxtLog.AppendText("Changed to Init Mode...\r\n");
             frmMain.btnDisConn.PerformClick();
-            richtxtLog.AppendText("Disconnection...Test OK\r\n");
-            dr["Result"] = "OK";
+            if ((string)dr["Result"] != "Fail") dr["Result"] = "OK";
+            richtxtLog.AppendText("Disconnection...Test " + dr["Result"] + "\r\n");
         }
 
         private void failReason(string message, Color fontColor)

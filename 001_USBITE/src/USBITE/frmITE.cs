@@ -154,7 +154,7 @@ namespace BrabeVia
             gbMotion.Enabled = gbCSC.Enabled = gbServo.Enabled = gbState.Enabled = gbNetSetup.Enabled = false;
             gbOutput.Enabled = gbHome.Enabled = gbObject.Enabled = gbClearAlm.Enabled = gbMasterIO.Enabled = gbCRC.Enabled = false;
             btnConnect.Enabled = true;
-            ECMUSB.CloseECMUSB();
+            lock (_USBLock) ECMUSB.CloseECMUSB();
             logMessage("Closed");
         }
 
@@ -594,7 +594,7 @@ namespace BrabeVia
                 
             }
 
-            if (!cbCSPCont.Checked && cmbDriveMode.Text == "CSV")
+            if (isOpen && !cbCSPCont.Checked && cmbDriveMode.Text == "CSV")
             {
                 //Clear control buffer
                 for (int i = startSlave; i <= endSlave; i++)
@@ -665,6 +665,7 @@ namespace BrabeVia
                         }
                         else if (cmbDriveMode.Text == "CSV")
                         {
+                            ECMUSB.cmdData[i].CMD = 0x16;
                             ECMUSB.cmdData[i].Data1 = (UInt32)PosCmd[i - 1, index]; //Target velocity
                             ECMUSB.cmdData[i].Data2 = slaveOutput1;
                         }
@@ -759,7 +760,7 @@ namespace BrabeVia
                 {
                     if (slaveTypeSelected[i - 1] == 0x01) continue;
                     if (slaveTypeSelected[i - 1] == 0xf) break;
-                    if (slaveTypeSelected[i - 1] == 0x00 || slaveTypeSelected[i - 1] == 0x02 || slaveTypeSelected[i - 1] == 0x03)
+                    if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                     {
                         ECMUSB.cmdData[i].CMD = 0x18;
                         homingSlave = i;
@@ -768,7 +769,7 @@ namespace BrabeVia
                 USBTx();
                 goHomeStart = true;
             }
-            catch (Exception ) { MessageBox.Show("Input value error"); }
+            catch (Exception ) { resetCmd(); btnGoHome.Enabled = true; MessageBox.Show("Input value error"); }
         }
 
         private void btnOutput_Click(object sender, EventArgs e)
@@ -985,14 +986,14 @@ namespace BrabeVia
                 #endregion
 
                 #region Check go home state
-                if (goHomeStart)
+                if (goHomeStart && isOpen)
                 {
                     resetCmd();
                     USBTx();
                     Thread.Sleep(100);
                     Application.DoEvents();
-                    ECMUSB.ECMUSBRead();
-                    if ((ECMUSB.respData[homingSlave].Parm & 0x400) > 0)
+                    lock (_USBLock) if (isOpen) ECMUSB.ECMUSBRead();
+                    if (goHomeStart && (ECMUSB.respData[homingSlave].Parm & 0x400) > 0)
                     {
                         goHomeStart = false;
                         goHomeFinish = true;

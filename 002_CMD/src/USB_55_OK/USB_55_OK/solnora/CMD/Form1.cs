@@ -157,7 +157,7 @@ namespace BrabeVia
             gbOutput.Enabled = gbHome.Enabled = gbObject.Enabled = gbClearAlm.Enabled = gbMasterIO.Enabled = gbCRC.Enabled = false;
 
             btnConnect.Enabled = true;
-            ECMUSB.CloseECMUSB();
+            lock (_USBLock) ECMUSB.CloseECMUSB();
 
             logMessage("Closed");
         }
@@ -168,7 +168,7 @@ namespace BrabeVia
             checkTopology();
             resetCmd();
             ECMUSB.cmdData[0].CMD = 2;
-            for (ushort i = 0; i < 3; i++)
+            for (ushort i = 0; i < 4; i++)
             {
                 ECMUSB.cmdData[0].Parm = i;
                 ECMUSB.cmdData[0].Data1 = Topology[i];
@@ -607,9 +607,11 @@ namespace BrabeVia
                                 ECMUSB.cmdData[i].Data1 = (uint)TargetPosition[i - 1];
                                 break;
                             case "CSV":
+                                ECMUSB.cmdData[i].CMD = 0x16;
                                 ECMUSB.cmdData[i].Data1 = CSP_Value1 * 1000;
                                 break;
                             case "CST":
+                                ECMUSB.cmdData[i].CMD = 0x17;
                                 ECMUSB.cmdData[i].Data1 = CSP_Value1;
                                 break;
                             default:
@@ -663,7 +665,7 @@ namespace BrabeVia
                 }
             }
 
-            if (!cbCSPCont.Checked && cmbDriveMode.Text == "CSV")
+            if (isOpen && !cbCSPCont.Checked && cmbDriveMode.Text == "CSV")
             {
                 ECMUSB.CSCHSP p = new ECMUSB.CSCHSP();
                 for (int i = startSlave; i <= endSlave; i++)
@@ -758,6 +760,7 @@ namespace BrabeVia
                         }
                         else if (cmbDriveMode.Text == "CSV")
                         {
+                            ECMUSB.cmdData[j].CMD = 0x16;
                             ECMUSB.cmdData[j].Data1 = (uint)PosCmd[j - 1, i];
                             ECMUSB.cmdData[j].Data2 = slaveOutput1;
                         }
@@ -905,6 +908,8 @@ namespace BrabeVia
             }
             catch (Exception)
             {
+                resetCmd();
+                btnGoHome.Enabled = true;
                 MessageBox.Show("Input value error");
             }
 
@@ -1149,14 +1154,14 @@ namespace BrabeVia
 
                 }
 
-                if (goHomeStart)
+                if (goHomeStart && isOpen)
                 {
                     resetCmd();
                     USBTx();
                     System.Threading.Thread.Sleep(100);
                     Application.DoEvents();
-                    ECMUSB.ECMUSBRead();
-                    if ((ECMUSB.respData[homingSlave].Parm & 0x0400) > 0)
+                    lock (_USBLock) if (isOpen) ECMUSB.ECMUSBRead();
+                    if (goHomeStart && (ECMUSB.respData[homingSlave].Parm & 0x0400) > 0)
                     {
                         goHomeStart = false;
                         goHomeFinish = true;
