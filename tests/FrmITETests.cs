@@ -143,9 +143,7 @@ public class FrmITETests
             Kit.Pump(1000);
             Assert.Equal(stopped, kit.Resp(1)[2]);
 
-            var mode = kit.Get<ComboBox>("cmbDriveMode");
-            mode.SelectedIndex = 2;
-            kit.Click("btnDriveMode");
+            kit.DriveMode(2);
             int ticks = 0;
             untick = new Timer { Interval = 50 };
             untick.Tick += delegate { if (++ticks == 5) cont.Checked = false; };
@@ -155,8 +153,7 @@ public class FrmITETests
             Assert.Equal(0x17u, kit.Resp(1)[0]);
 
             // continuous CSV moves by the velocity each cycle, and a disconnect stops it
-            mode.SelectedIndex = 1;
-            kit.Click("btnDriveMode");
+            kit.DriveMode(1);
             int moved = 0;
             ticks = 0;
             var disconnect = new Timer { Interval = 50 };

@@ -103,6 +103,16 @@ public class Kit : IDisposable
         WaitView("Statusword");
     }
 
+    /// <summary>From OP back to PreOP, where the drive mode is chosen, and on to OP, which sends it.</summary>
+    public void DriveMode(int index)
+    {
+        Click("btnPreOP");
+        Wait(() => Get<GroupBox>("gbNetSetup").Enabled, "PreOP");
+        Get<ComboBox>("cmbDriveMode").SelectedIndex = index;
+        Click("btnOP");
+        Wait(() => Get<GroupBox>("gbServo").Enabled, "OP");
+    }
+
     /// <summary>Clicks each icon until it shows its slave's type, from slave 1 on.</summary>
     public void Topology(params int[] types) { Topology(form, types); }
 

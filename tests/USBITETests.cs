@@ -53,8 +53,7 @@ public class USBITETests
             Kit.Wait(() => kit.Resp(1)[2] >= 20000 && kit.Resp(1)[2] % 10000 == 0, "the profile sent twice or more");
             Assert.Equal(0u, kit.Resp(4)[2]);
             // in CSV the profile goes out as velocities
-            kit.Get<ComboBox>("cmbDriveMode").SelectedIndex = 1;
-            kit.Click("btnDriveMode");
+            kit.DriveMode(1);
             Kit.Field<Button>(motion, "btnStart").PerformClick();
             Kit.Wait(() => kit.Resp(1)[0] == 0x16, "the CSV command at slave 1");
 
