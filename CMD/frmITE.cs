@@ -38,7 +38,7 @@ namespace BrabeVia
         }
 
         state nowState;
-        state resqState;
+        state requestedState;
         uint[] Topology = new uint[5];
         internal int timeToRead = 10;
         internal int timesToShow = 50;
@@ -47,7 +47,7 @@ namespace BrabeVia
         private int homingSlave = 0;
         private uint CSP_Value1 = 0;
         private uint CSP_Value2 = 0;
-        int tempCnt = 0;
+        int sendCnt = 0;
         bool SDOClear = false;
         int CRCErrorCnt = 0;
         bool disableCRCCheck = false;
@@ -280,7 +280,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0;
 
             USBTx();
-            resqState = state.OP;
+            requestedState = state.OP;
             stateCheck = 20;
         }
 
@@ -339,7 +339,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0;
             USBTx();
             gbState.Enabled = false;
-            resqState = state.PreOP;
+            requestedState = state.PreOP;
             stateCheck = 14;
 
             resetCmd();
@@ -375,7 +375,7 @@ namespace BrabeVia
             USBTx();
 
             System.Threading.Thread.Sleep(10);
-            resqState = state.SafeOP;
+            requestedState = state.SafeOP;
             stateCheck = 20;
 
             resetCmd();
@@ -522,7 +522,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0;
             USBTx();
             gbState.Enabled = false;
-            resqState = state.Init;
+            requestedState = state.Init;
             stateCheck = 15;
 
 
@@ -530,7 +530,7 @@ namespace BrabeVia
             USBTx();
         }
 
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmITE_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (isOpen) btnDisConn.PerformClick();
 
@@ -550,7 +550,7 @@ namespace BrabeVia
             File.WriteAllText("userdata.ini", sb.ToString());
         }
 
-        private void Form1_Shown(object sender, EventArgs e)
+        private void frmITE_Shown(object sender, EventArgs e)
         {
             checkDLL();
 
@@ -657,8 +657,8 @@ namespace BrabeVia
                 SDOClear = !(ECMUSB.cmdData[31].CMD == 0);
 
                 USBTx();
-                tempCnt++;
-                if (tempCnt % 5 == 0 || ECMUSB.respData[0].Data2 % 65536 < 100)
+                sendCnt++;
+                if (sendCnt % 5 == 0 || ECMUSB.respData[0].Data2 % 65536 < 100)
                 {
                     System.Threading.Thread.Sleep(sleepTime);
                     Application.DoEvents();
@@ -727,7 +727,7 @@ namespace BrabeVia
 
 
             txtSlave1.Text = checkCommand(cmbSlave1.SelectedIndex * 12 + 1, cmbSlave1.SelectedIndex * 12 + 3);
-            txtSalve5.Text = checkCommand(cmbSlave2.SelectedIndex * 12 + 4, cmbSlave2.SelectedIndex * 12 + 6);
+            txtSlave5.Text = checkCommand(cmbSlave2.SelectedIndex * 12 + 4, cmbSlave2.SelectedIndex * 12 + 6);
             txtSlave9.Text = checkCommand(cmbSlave3.SelectedIndex * 12 + 7, cmbSlave3.SelectedIndex * 12 + 9);
             txtSlave13.Text = checkCommand(cmbSlave4.SelectedIndex * 12 + 10, cmbSlave4.SelectedIndex * 12 + 12);
 
@@ -740,7 +740,7 @@ namespace BrabeVia
         public static bool motionSending;
         public void Motion(int[,] PosCmd)
         {
-            tempCnt = 0;
+            sendCnt = 0;
             int sleepTime = ((int)(int.Parse(cmbCycleTime.Text) / 1000 )) * 2;
             if (sleepTime < 1) sleepTime = 1;
 
@@ -797,7 +797,7 @@ namespace BrabeVia
                 SDOClear = !(ECMUSB.cmdData[31].CMD == 0);
 
                 USBTx();
-                if (tempCnt++ % 5 == 0 || ECMUSB.respData[0].Data2 % 65536 < 100)
+                if (sendCnt++ % 5 == 0 || ECMUSB.respData[0].Data2 % 65536 < 100)
                 {
                     System.Threading.Thread.Sleep(sleepTime);
                     Application.DoEvents();
@@ -1076,18 +1076,18 @@ namespace BrabeVia
         {
             if (disableCRCCheck || e.ProgressPercentage > 0)
             {
-                byte resp1 = (byte)(ECMUSB.respData[0].CMD & 0xFF);
-                byte resp2 = (byte)((ECMUSB.respData[0].CMD & 0xFF00) / 256);
-                byte resp3 = (byte)(ECMUSB.respData[0].Parm & 0xFF);
-                byte resp4 = (byte)((ECMUSB.respData[0].Parm & 0xFF00) / 256);
+                byte cmd = (byte)(ECMUSB.respData[0].CMD & 0xFF);
+                byte err = (byte)((ECMUSB.respData[0].CMD & 0xFF00) / 256);
+                byte state = (byte)(ECMUSB.respData[0].Parm & 0xFF);
+                byte crc = (byte)((ECMUSB.respData[0].Parm & 0xFF00) / 256);
                 ushort fifoCnt = (ushort)(ECMUSB.respData[0].Data2 & 0xFFFF);
                 ushort fifoFull = (ushort)((ECMUSB.respData[0].Data2 & 0xFFFF0000) / 65536);
 
                 if (rbResp.Checked)
                 {
-                    txtMaster.Text = "[0] CMD=0x" + Convert.ToString(resp1, 16).ToUpper() + "\r\n[0] ErrCode=0x" + Convert.ToString(resp2, 16).ToUpper() + "\r\n" +
-                                                    "[0] State=0x" + Convert.ToString(resp3, 16).ToUpper() +
-                                                    "\r\n[0] CRC=0x" + Convert.ToString(resp4, 16).ToUpper() +
+                    txtMaster.Text = "[0] CMD=0x" + Convert.ToString(cmd, 16).ToUpper() + "\r\n[0] ErrCode=0x" + Convert.ToString(err, 16).ToUpper() + "\r\n" +
+                                                    "[0] State=0x" + Convert.ToString(state, 16).ToUpper() +
+                                                    "\r\n[0] CRC=0x" + Convert.ToString(crc, 16).ToUpper() +
                                                     "\r\n[0] Data1=0x" + Convert.ToString(ECMUSB.respData[0].Data1, 16).ToUpper() +
                                                      "\r\n[0] FIFO=0x" + Convert.ToString(fifoCnt, 16).ToUpper()+
                                                     "\r\n[0] Full=0x" + Convert.ToString(fifoFull, 16).ToUpper();
@@ -1097,7 +1097,7 @@ namespace BrabeVia
                     "\r\n[" + 31 + "] Value=0x" + Convert.ToString(ECMUSB.respData[31].Data2, 16).ToUpper();
 
                     txtSlave1.Text = checkResponse(cmbSlave1.SelectedIndex * 12 + 1, cmbSlave1.SelectedIndex * 12 + 3);
-                    txtSalve5.Text = checkResponse(cmbSlave2.SelectedIndex * 12 + 4, cmbSlave2.SelectedIndex * 12 + 6);
+                    txtSlave5.Text = checkResponse(cmbSlave2.SelectedIndex * 12 + 4, cmbSlave2.SelectedIndex * 12 + 6);
                     txtSlave9.Text = checkResponse(cmbSlave3.SelectedIndex * 12 + 7, cmbSlave3.SelectedIndex * 12 + 9);
                     txtSlave13.Text = checkResponse(cmbSlave4.SelectedIndex * 12 + 10, cmbSlave4.SelectedIndex * 12 + 12);
                 }
@@ -1105,9 +1105,9 @@ namespace BrabeVia
                 if (rbCmd.Checked) displayCmd();
                 if (!(stateCheck < 10))
                 {
-                    if ((int)resqState == resp3)
+                    if ((int)requestedState == state)
                     {
-                        nowState = resqState;
+                        nowState = requestedState;
                         buttonControl(nowState);
                         stateCheck = 0;
                     }
@@ -1115,7 +1115,7 @@ namespace BrabeVia
                     {
                         stateCheck = 0;
                         gbState.Enabled = true;
-                        if (resp3 > 8 || resp3 == 0)
+                        if (state > 8 || state == 0)
                             MessageBox.Show("Requested state change fail.");
                     }
                     else
@@ -1125,14 +1125,14 @@ namespace BrabeVia
                 }
                 else if (stateCheck > 0)
                 {
-                    nowState = (state)(resp3 % 16);
+                    nowState = (frmITE.state)(state % 16);
                     buttonControl(nowState);
                     stateCheck--;
                     Text = "TELTAVIA MELVAVEL USB Integrated Test Environment (16Byte) _ Kit Ver " + ECMUSB.respData[0].Data1.ToString() + "_" + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion.ToString();
                 }
                 if (slavesCheck > 0)
                 {
-                    if (resp1 == 2)
+                    if (cmd == 2)
                     {
                         if (--slavesCheck == 0) logMessage(ECMUSB.respData[0].Data1 + " slaves found.");
                     }

@@ -5,7 +5,7 @@ namespace BrabeVia
 {
     public partial class frmMotionControl : System.Windows.Forms.Form
     {
-        bool SecondJustment = false;
+        bool secondAdjustment = false;
 
         frmITE mainForm;
         int[, ] PosCmd;
@@ -459,7 +459,7 @@ namespace BrabeVia
 
             if (rbPulse.Checked == true)
             {
-                if (SecondJustment == false)
+                if (secondAdjustment == false)
                 {
                     long total;
 
@@ -475,13 +475,13 @@ namespace BrabeVia
                     total = total < 0 ? 0 : total;
                     txtConstTime31.Text = total.ToString();
 
-                    SecondJustment = true; 
+                    secondAdjustment = true; 
                     motionPlanning(); 
                     return;
                 }
                 else
                 {
-                    SecondJustment = false;
+                    secondAdjustment = false;
                     long total;
 
                     total = int.Parse(txtPulse1.Text) - target_1_count;

@@ -292,7 +292,7 @@ public class FrmITETests
             var first = bytes == 12 ? new[] { 17, 21, 25, 29 } : new[] { 13, 16, 19, 22 };
             Kit.Wait(() => kit.Text("txtMaster").Contains("[0] Parm=0x"), "the command view");
             Assert.StartsWith("[" + first[0] + "] CMD=0x0", kit.Text("txtSlave1"));
-            Assert.StartsWith("[" + first[1] + "] CMD=0x0", kit.Text("txtSalve5"));
+            Assert.StartsWith("[" + first[1] + "] CMD=0x0", kit.Text("txtSlave5"));
             Assert.StartsWith("[" + first[2] + "] CMD=0x0", kit.Text("txtSlave9"));
             Assert.StartsWith("[" + first[3] + "] CMD=0x0", kit.Text("txtSlave13"));
 

@@ -29,7 +29,7 @@ public class Kit : IDisposable
         Open();
     }
 
-    /// <summary>Starts the program and waits until it is shown: Form1_Shown loads the settings and logs "Closed".</summary>
+    /// <summary>Starts the program and waits until it is shown: frmITE_Shown loads the settings and logs "Closed".</summary>
     void Open()
     {
         form = Start(bytes == 12 ? (Form)new usbite::BrabeVia.frmITE() : new cmd::BrabeVia.frmITE());
@@ -74,7 +74,7 @@ public class Kit : IDisposable
     public string Text(string control) { return Get<Control>(control).Text; }
     public string Log { get { return Text("richtxtLog"); } }
     /// <summary>The response view: the four slave ranges.</summary>
-    public string View { get { return Text("txtSlave1") + Text("txtSalve5") + Text("txtSlave9") + Text("txtSlave13"); } }
+    public string View { get { return Text("txtSlave1") + Text("txtSlave5") + Text("txtSlave9") + Text("txtSlave13"); } }
 
     public void WaitLog(string text) { Wait(() => Log.Contains(text), "log: " + text); }
     public void WaitView(string text) { Wait(() => View.Contains(text), "view: " + text); }

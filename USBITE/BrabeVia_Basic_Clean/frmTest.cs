@@ -709,7 +709,7 @@ namespace BrabeVia
             richtxtLog.SelectionColor = Color.Black;
         }
 
-        private bool waitUntilResponse(byte slaves, byte column, uint expectValue)
+        private bool waitUntilResponse(byte slave, byte column, uint expectValue)
         {
             int waitTime = 0;
 
@@ -717,25 +717,25 @@ namespace BrabeVia
             switch (column)
             {
                 case 0:
-                    value = ECMUSB.respData[slaves].CMD;
+                    value = ECMUSB.respData[slave].CMD;
                     break;
                 case 1:
-                    if (slaves == 0)
+                    if (slave == 0)
                         value = (uint)(ECMUSB.respData[0].Parm % 256);
                     else
-                        value = ECMUSB.respData[slaves].Parm;
+                        value = ECMUSB.respData[slave].Parm;
                     break;
                 case 2:
-                    value = ECMUSB.respData[slaves].Data1;
+                    value = ECMUSB.respData[slave].Data1;
                     break;
                 case 3:
-                    value = ECMUSB.respData[slaves].Data2;
+                    value = ECMUSB.respData[slave].Data2;
                     break;
                 case 6:
-                    value = (uint)((ECMUSB.respData[slaves].Parm & 0x400) > 0 ? 1 : 0);   //Target Reached
+                    value = (uint)((ECMUSB.respData[slave].Parm & 0x400) > 0 ? 1 : 0);   //Target Reached
                     break;
                 case 11:
-                    value = (uint)((ECMUSB.respData[slaves].Parm & 0x07) == 0x07 ? 1 : 0);
+                    value = (uint)((ECMUSB.respData[slave].Parm & 0x07) == 0x07 ? 1 : 0);
                     break;
                 case 4:
                     break;
@@ -757,25 +757,25 @@ namespace BrabeVia
                 switch (column)
                 {
                     case 0:
-                        value = ECMUSB.respData[slaves].CMD;
+                        value = ECMUSB.respData[slave].CMD;
                         break;
                     case 1:
-                        if (slaves == 0)
+                        if (slave == 0)
                             value = (uint)(ECMUSB.respData[0].Parm % 256);
                         else
-                            value = ECMUSB.respData[slaves].Parm;
+                            value = ECMUSB.respData[slave].Parm;
                         break;
                     case 2:
-                        value = ECMUSB.respData[slaves].Data1;
+                        value = ECMUSB.respData[slave].Data1;
                         break;
                     case 3:
-                        value = ECMUSB.respData[slaves].Data2;
+                        value = ECMUSB.respData[slave].Data2;
                         break;
                     case 6:
-                        value = (uint)((ECMUSB.respData[slaves].Parm & 0x400) > 0 ? 1 : 0);   //Target Reached
+                        value = (uint)((ECMUSB.respData[slave].Parm & 0x400) > 0 ? 1 : 0);   //Target Reached
                         break;
                     case 11:
-                        value = (uint)((ECMUSB.respData[slaves].Parm & 0x07) == 0x07 ? 1 : 0);
+                        value = (uint)((ECMUSB.respData[slave].Parm & 0x07) == 0x07 ? 1 : 0);
                         break;
                     case 4:
                         break;

@@ -125,7 +125,7 @@ namespace BrabeVia
             this.label19 = new System.Windows.Forms.Label();
             this.txtSlave13 = new System.Windows.Forms.TextBox();
             this.txtSlave9 = new System.Windows.Forms.TextBox();
-            this.txtSalve5 = new System.Windows.Forms.TextBox();
+            this.txtSlave5 = new System.Windows.Forms.TextBox();
             this.txtSlave1 = new System.Windows.Forms.TextBox();
             this.txtMaster = new System.Windows.Forms.TextBox();
             this.btnCRC = new System.Windows.Forms.Button();
@@ -1147,7 +1147,7 @@ namespace BrabeVia
             this.gbDisplay.Controls.Add(this.label19);
             this.gbDisplay.Controls.Add(this.txtSlave13);
             this.gbDisplay.Controls.Add(this.txtSlave9);
-            this.gbDisplay.Controls.Add(this.txtSalve5);
+            this.gbDisplay.Controls.Add(this.txtSlave5);
             this.gbDisplay.Controls.Add(this.txtSlave1);
             this.gbDisplay.Controls.Add(this.txtMaster);
             this.gbDisplay.Controls.Add(this.rbResp);
@@ -1324,15 +1324,15 @@ namespace BrabeVia
             this.txtSlave9.TabIndex = 25;
             this.txtSlave9.TabStop = false;
             // 
-            // txtSalve5
+            // txtSlave5
             // 
-            this.txtSalve5.Location = new System.Drawing.Point(343, 64);
-            this.txtSalve5.Multiline = true;
-            this.txtSalve5.Name = "txtSalve5";
-            this.txtSalve5.ReadOnly = true;
-            this.txtSalve5.Size = new System.Drawing.Size(161, 363);
-            this.txtSalve5.TabIndex = 27;
-            this.txtSalve5.TabStop = false;
+            this.txtSlave5.Location = new System.Drawing.Point(343, 64);
+            this.txtSlave5.Multiline = true;
+            this.txtSlave5.Name = "txtSlave5";
+            this.txtSlave5.ReadOnly = true;
+            this.txtSlave5.Size = new System.Drawing.Size(161, 363);
+            this.txtSlave5.TabIndex = 27;
+            this.txtSlave5.TabStop = false;
             // 
             // txtSlave1
             // 
@@ -1419,8 +1419,8 @@ namespace BrabeVia
             this.MainMenuStrip = this.menuStrip1;
             this.Name = "frmITE";
             this.Text = "TELTAVIA MELVAVEL USB Integrated Test Environment (12Byte)";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.Shown += new System.EventHandler(this.Form1_Shown);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmITE_FormClosing);
+            this.Shown += new System.EventHandler(this.frmITE_Shown);
             this.gbNetSetup.ResumeLayout(false);
             this.gbNetSetup.PerformLayout();
             this.panel1.ResumeLayout(false);
@@ -1562,7 +1562,7 @@ namespace BrabeVia
         private System.Windows.Forms.Label label19;
         private System.Windows.Forms.TextBox txtSlave13;
         private System.Windows.Forms.TextBox txtSlave9;
-        private System.Windows.Forms.TextBox txtSalve5;
+        private System.Windows.Forms.TextBox txtSlave5;
         private System.Windows.Forms.TextBox txtSlave1;
         private System.Windows.Forms.TextBox txtMaster;
         private System.Windows.Forms.Button btnGetStatus;

@@ -43,7 +43,7 @@ namespace BrabeVia
         private int homingSlave = 0;
         private UInt32 CSP_Value = 0x0;
         private frmMotionControl frmMotion = null;
-        private int tempCnt = 0;
+        private int sendCnt = 0;
 
         private bool SDOClear = false;
         private int CRCErrorCnt = 0;
@@ -55,7 +55,7 @@ namespace BrabeVia
 
         internal enum state : int { Init = 1, PreOP = 2, SafeOP = 4, OP = 8, FI = 0x11, FP = 0x12, FS = 0x14, FO = 0x18 };
         state nowState = 0;
-        state resqState;
+        state requestedState;
         internal UInt32[] outputValue;
         internal byte[] IOSlaves;
         internal byte[] DriveSlaves;
@@ -271,7 +271,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data1 = 0x8;
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
-            resqState = state.OP;
+            requestedState = state.OP;
             stateCheck = 20;
         }
 
@@ -320,7 +320,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             gbState.Enabled = false;
-            resqState = state.PreOP;
+            requestedState = state.PreOP;
             stateCheck = 14;
             resetCmd();
             USBTx();
@@ -351,7 +351,7 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             Thread.Sleep(10);
-            resqState = state.SafeOP;
+            requestedState = state.SafeOP;
             stateCheck = 20;
             resetCmd();
             USBTx();
@@ -426,7 +426,7 @@ namespace BrabeVia
 
             resetCmd();
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
-            tempCnt = 0;
+            sendCnt = 0;
 
             //Send first cyclic and Mode
             for (int i = startSlave; i <= endSlave; i++)
@@ -465,7 +465,7 @@ namespace BrabeVia
                     }
                 }
                 USBTx();
-                if(++tempCnt % 5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
+                if(++sendCnt % 5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
                 {
                     System.Threading.Thread.Sleep(timeDelay);
                     System.Windows.Forms.Application.DoEvents();
@@ -484,13 +484,13 @@ namespace BrabeVia
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             gbState.Enabled = false;
-            resqState = state.Init;
+            requestedState = state.Init;
             stateCheck = 15;
             resetCmd();
             USBTx();
         }
 
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void frmITE_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (isOpen) btnDisConn.PerformClick();
 
@@ -506,7 +506,7 @@ namespace BrabeVia
             File.WriteAllText("userdata.ini", sb.ToString());
         }
 
-        private void Form1_Shown(object sender, EventArgs e)
+        private void frmITE_Shown(object sender, EventArgs e)
         {
             checkDLL();
             btnDisConn_Click(null, null);
@@ -586,7 +586,7 @@ namespace BrabeVia
 
                 USBTx();
 
-                if(++tempCnt%5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
+                if(++sendCnt%5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
                 {
                     System.Threading.Thread.Sleep(timeDelay);
                     System.Windows.Forms.Application.DoEvents();
@@ -638,14 +638,14 @@ namespace BrabeVia
                 + "\r\n[" + 41 + "] Value=0x" + Convert.ToString(ECMUSB.cmdData[41].Data2, 16).ToUpper();
 
             txtSlave1.Text = checkCommand(cmbSlave1.SelectedIndex * 16 + 1, cmbSlave1.SelectedIndex * 16 + 4);
-            txtSalve5.Text = checkCommand(cmbSlave2.SelectedIndex * 16 + 5, cmbSlave2.SelectedIndex * 16 + 8);
+            txtSlave5.Text = checkCommand(cmbSlave2.SelectedIndex * 16 + 5, cmbSlave2.SelectedIndex * 16 + 8);
             txtSlave9.Text = checkCommand(cmbSlave3.SelectedIndex * 16 + 9, cmbSlave3.SelectedIndex * 16 + 12);
             txtSlave13.Text = checkCommand(cmbSlave4.SelectedIndex * 16 + 13, cmbSlave4.SelectedIndex * 16 + 16);
         }
 
         public void Motion(int[,] PosCmd)
         {
-            tempCnt = 0;
+            sendCnt = 0;
             int timeDelay = int.Parse(cmbCycleTime.Text) / 1000 * 2;
             if (timeDelay < 1) timeDelay = 1;
             frmITE.motionSending = true;
@@ -683,7 +683,7 @@ namespace BrabeVia
 
                 USBTx();
 
-                if(tempCnt++%5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
+                if(sendCnt++%5 == 0 || (ECMUSB.respData[0].Data2&0xFFFF)<100)
                 {
                     System.Threading.Thread.Sleep(timeDelay);
                     System.Windows.Forms.Application.DoEvents();
@@ -875,8 +875,8 @@ namespace BrabeVia
 
         private void bgwGetResp_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            int Cnt = 0;
-            int retCnt = 0;
+            int readCnt = 0;
+            int readCntCorrect = 0;
             while (true)
             {
                 if (bgwGetResp.CancellationPending || !isOpen)
@@ -885,12 +885,12 @@ namespace BrabeVia
                 {
                     lock (_USBLock)
                     {
-                        if (ECMUSB.ECMUSBRead()) retCnt++;
-                        if (++Cnt % timesToShow == 0)
+                        if (ECMUSB.ECMUSBRead()) readCntCorrect++;
+                        if (++readCnt % timesToShow == 0)
                         {
-                            bgwGetResp.ReportProgress(retCnt);
-                            retCnt = 0;
-                            Cnt = 0;
+                            bgwGetResp.ReportProgress(readCntCorrect);
+                            readCntCorrect = 0;
+                            readCnt = 0;
                         }
                     }
                 }
@@ -926,7 +926,7 @@ namespace BrabeVia
                         + "\r\n[" + 41 + "] Value=0x" + Convert.ToString(ECMUSB.respData[41].Data2, 16).ToUpper();
 
                     txtSlave1.Text = checkResponse(cmbSlave1.SelectedIndex * 16 + 1, cmbSlave1.SelectedIndex * 16 + 4);
-                    txtSalve5.Text = checkResponse(cmbSlave2.SelectedIndex * 16 + 5, cmbSlave2.SelectedIndex * 16 + 8);
+                    txtSlave5.Text = checkResponse(cmbSlave2.SelectedIndex * 16 + 5, cmbSlave2.SelectedIndex * 16 + 8);
                     txtSlave9.Text = checkResponse(cmbSlave3.SelectedIndex * 16 + 9, cmbSlave3.SelectedIndex * 16 + 12);
                     txtSlave13.Text = checkResponse(cmbSlave4.SelectedIndex * 16 + 13, cmbSlave4.SelectedIndex * 16 + 16);
                 }
@@ -934,9 +934,9 @@ namespace BrabeVia
                 #region state change
                 if (stateCheck >= 10)
                 {
-                    if ((int)resqState == state)
+                    if ((int)requestedState == state)
                     {
-                        nowState = resqState;
+                        nowState = requestedState;
                         buttonControl(nowState);
                         stateCheck = 0;
                     }
