@@ -125,7 +125,7 @@ namespace BrabeVia
                 {
                     Marshal.Copy(arr, i * size, source, size);
                     respData[i] = (transData)Marshal.PtrToStructure(source, type);
-                };
+                }
             }
             finally { Marshal.FreeHGlobal(source); }
         }

@@ -582,7 +582,7 @@ namespace BrabeVia
         }
         private void cbCSPCont_CheckedChanged(object sender, EventArgs e)
         {
-            int sleepTime = ((int)(int.Parse(cmbCycleTime.Text) / 1000 )) * 2;
+            int sleepTime = int.Parse(cmbCycleTime.Text) / 1000 * 2;
             if (sleepTime < 1) sleepTime = 1;
 
             slaveAnalysis(out bool allSlaves, out int startSlave, out int endSlave, out int slaveType);
@@ -654,7 +654,7 @@ namespace BrabeVia
                     ECMUSB.cmdData[31].CMD = 0;
                     SDOClear = false;
                 }
-                SDOClear = !(ECMUSB.cmdData[31].CMD == 0);
+                SDOClear = ECMUSB.cmdData[31].CMD != 0;
 
                 USBTx();
                 sendCnt++;
@@ -692,20 +692,14 @@ namespace BrabeVia
         static Object _USBLock = new object();
         public void USBTx()
         {
-            bool _lockTaken = false; object _waitLock = null;
-            try
+            lock (_USBLock)
             {
-                Monitor.Enter(_waitLock = _USBLock, ref _lockTaken);
                 if (!isOpen || !ECMUSB.ECMUSBWrite())
                 {
                     MessageBox.Show(DateTime.Now.ToString("MM-dd HH:mm") + " Write Failed");
                     MessageBox.Show("USB speed is too low. Please use another usb port.");
                     Environment.Exit(Environment.ExitCode);
                 }
-            }
-            finally
-            {
-                if (_lockTaken) Monitor.Exit(_waitLock);
             }
         }
 
@@ -741,7 +735,7 @@ namespace BrabeVia
         public void Motion(int[,] PosCmd)
         {
             sendCnt = 0;
-            int sleepTime = ((int)(int.Parse(cmbCycleTime.Text) / 1000 )) * 2;
+            int sleepTime = int.Parse(cmbCycleTime.Text) / 1000 * 2;
             if (sleepTime < 1) sleepTime = 1;
 
             motionSending = true;
@@ -794,7 +788,7 @@ namespace BrabeVia
                     ECMUSB.cmdData[31].CMD = 0;
                     SDOClear = false;
                 }
-                SDOClear = !(ECMUSB.cmdData[31].CMD == 0);
+                SDOClear = ECMUSB.cmdData[31].CMD != 0;
 
                 USBTx();
                 if (sendCnt++ % 5 == 0 || ECMUSB.respData[0].Data2 % 65536 < 100)
@@ -961,7 +955,6 @@ namespace BrabeVia
             if (!motionSending) resetCmd();
 
             string stringObject = txtIndex.Text + txtSubIndex.Text.PadLeft(4, '0');
-            string stringSize = txtSize.Text.PadLeft(2, '0');
 
             try
             {
@@ -1047,10 +1040,8 @@ namespace BrabeVia
                 if (bgwGetResp.CancellationPending || !isOpen) return;
                 try
                 {
-                    bool _lockTaken = false; object _waitLock = null;
-                    try
+                    lock (_USBLock)
                     {
-                        Monitor.Enter(_waitLock = _USBLock, ref _lockTaken);
                         if (ECMUSB.ECMUSBRead()) readCntCorrect++;
                         readCnt++;
                         if (readCnt % timesToShow == 0)
@@ -1060,12 +1051,8 @@ namespace BrabeVia
                             readCnt = 0;
                         }
                     }
-                    finally
-                    {
-                        if (_lockTaken) Monitor.Exit(_waitLock);
-                    }
                 }
-                catch (Exception) { } ;
+                catch (Exception) { }
 
                 System.Threading.Thread.Sleep(timeToRead);
             }
@@ -1103,7 +1090,7 @@ namespace BrabeVia
                 }
 
                 if (rbCmd.Checked) displayCmd();
-                if (!(stateCheck < 10))
+                if (stateCheck >= 10)
                 {
                     if ((int)requestedState == state)
                     {

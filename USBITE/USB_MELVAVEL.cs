@@ -135,9 +135,9 @@ namespace BrabeVia
                 {
                     Marshal.Copy(arr, i * size, source, size);
                     respData[i] = (transData)Marshal.PtrToStructure(source, type);
-                };
+                }
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
             finally { Marshal.FreeHGlobal(source); }
         }
 
@@ -150,8 +150,7 @@ namespace BrabeVia
         {
             byte origin = readBuff[3];
             readBuff[3] = 0x00;
-            byte correctCRC = 0x00;
-            correctCRC = c8.CRC(readBuff, 0, (DEF_MA_MAX * size));
+            byte correctCRC = c8.CRC(readBuff, 0, (DEF_MA_MAX * size));
             readBuff[3] = origin;
             return origin == correctCRC;
         }

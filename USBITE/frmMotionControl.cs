@@ -96,12 +96,12 @@ namespace BrabeVia
                 txtAccTime33.Text = context[25];
                 txtPulse3.Text = context[26];
 
-                cbMiddle1.Checked = (context[27] == "1") ? true : false;
-                cbMiddle2.Checked = (context[28] == "1") ? true : false;
-                cbMiddle3.Checked = (context[29] == "1") ? true : false;
+                cbMiddle1.Checked = context[27] == "1";
+                cbMiddle2.Checked = context[28] == "1";
+                cbMiddle3.Checked = context[29] == "1";
 
-                rbTime.Checked = (context[30] == "1") ? true : false;
-                rbPulse.Checked = (context[31] == "1") ? true : false;
+                rbTime.Checked = context[30] == "1";
+                rbPulse.Checked = context[31] == "1";
             }
         }
 

@@ -797,11 +797,11 @@ namespace BrabeVia
         private void btnRead_Click(object sender, EventArgs e)
         {
             if (!frmITE.motionSending) resetCmd();
-            string temp = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
+            string stringObject = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
 
             ECMUSB.cmdData[41].CMD = 7; //Read SDO
             ECMUSB.cmdData[41].Parm = (ushort)(cbSlave.SelectedIndex + 1);
-            ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(temp, 16);
+            ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16);
             if (!frmITE.motionSending) USBTx();
             logMessage("Read " + cbSlave.Text + " 0x" + (txtIndex.Text) + ":" + (txtSubIndex.Text));
         }
@@ -809,13 +809,12 @@ namespace BrabeVia
         private void btnWrite_Click(object sender, EventArgs e)
         {
             if (!frmITE.motionSending) resetCmd();
-            string temp = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
-            string szTemp = (txtSize.Text).PadLeft(2, '0');
+            string stringObject = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
             try
             {
                 ECMUSB.cmdData[41].CMD = 8; //Write SDO
                 ECMUSB.cmdData[41].Parm = (ushort)(ushort.Parse(txtSize.Text) * 256 + cbSlave.SelectedIndex + 1);
-                ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(temp, 16);
+                ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16);
                 ECMUSB.cmdData[41].Data2 = (uint)int.Parse(txtValue.Text);
                 if (!frmITE.motionSending) USBTx();
                 logMessage("Write " + cbSlave.Text + " 0x" + (txtIndex.Text) + ":" + (txtSubIndex.Text) + " = " + txtValue.Text);
@@ -1146,7 +1145,7 @@ namespace BrabeVia
                         selectIcon[i].Enabled = false;
                     }
                 }
-                selectIcon[0].isFirst = cmbGroup.SelectedIndex == 0 ? true : false;
+                selectIcon[0].isFirst = cmbGroup.SelectedIndex == 0;
                 preGroup = cmbGroup.SelectedIndex;
             }
             else
