@@ -180,7 +180,7 @@ namespace BrabeVia
 
             frmMain.btnPreOP.PerformClick();
 
-            if (waitUntilResponse(0, 1, 2) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_PRE_OP) == false)
             {
                 failReason("No response. Set PreOP Mode Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -193,7 +193,7 @@ namespace BrabeVia
 
             frmMain.btnSetAxis.PerformClick();
 
-            if (waitUntilResponse(0, 0, 2) == false)
+            if (waitUntilResponse(0, 0, ECMUSB.SET_AXIS) == false)
             {
                 failReason("No response. Set Axis Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -204,7 +204,7 @@ namespace BrabeVia
 
             frmMain.btnSetDC.PerformClick();
 
-            if (waitUntilResponse(0, 0, 3) == false)
+            if (waitUntilResponse(0, 0, ECMUSB.SET_DC) == false)
             {
                 failReason("No response. Set DC Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -235,7 +235,7 @@ namespace BrabeVia
 
             Thread.Sleep(1000);
 
-            if (waitUntilResponse(0, 1, 4) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_SAFE_OP) == false)
             {
                 failReason("No response. Set Safe OP Mode Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -250,7 +250,7 @@ namespace BrabeVia
 
             frmMain.btnRead.PerformClick();
 
-            if (waitUntilResponse(41, 0, 7) == false)
+            if (waitUntilResponse(41, 0, ECMUSB.SDO_RD) == false)
             {
                 failReason("No response. Read Parameter Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -268,7 +268,7 @@ namespace BrabeVia
 
             Thread.Sleep(1000);
 
-            if (waitUntilResponse(41, 0, 8) == false)
+            if (waitUntilResponse(41, 0, ECMUSB.SDO_WR) == false)
             {
                 failReason("No response. Write Parameter Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -282,7 +282,7 @@ namespace BrabeVia
 
             Thread.Sleep(100);
 
-            if (waitUntilResponse(41, 0, 7) == false)
+            if (waitUntilResponse(41, 0, ECMUSB.SDO_RD) == false)
             {
                 failReason("No response. Read Parameter Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -303,7 +303,7 @@ namespace BrabeVia
 
             frmMain.btnWrite.PerformClick();
 
-            if (waitUntilResponse(41, 0, 8) == false)
+            if (waitUntilResponse(41, 0, ECMUSB.SDO_WR) == false)
             {
                 failReason("No response. Write Parameter Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -316,7 +316,7 @@ namespace BrabeVia
 
             frmMain.btnOP.PerformClick();
 
-            if (waitUntilResponse(0, 1, 8) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_OPERATIONAL) == false)
             {
                 failReason("No response.Changed to OP Mode Fail...", Color.Red);
                 dr["Result"] = "Fail";
@@ -411,7 +411,7 @@ namespace BrabeVia
             }
             frmMain.btnInit.PerformClick();
 
-            if (waitUntilResponse(0, 1, 1) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_INIT) == false)
             {
                 failReason("No response.Changed to Init Mode Fail...", Color.Red);
                 dr["Result"] = "Fail";
@@ -455,7 +455,7 @@ namespace BrabeVia
 
             frmMain.btnPreOP.PerformClick();
 
-            if (waitUntilResponse(0, 1, 2) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_PRE_OP) == false)
             {
                 failReason("No response. Set PreOP Mode Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -470,7 +470,7 @@ namespace BrabeVia
             waitUntilEnable(frmMain.btnSetAxis);
             frmMain.btnSetAxis.PerformClick();
 
-            if (waitUntilResponse(0, 0, 2) == false)
+            if (waitUntilResponse(0, 0, ECMUSB.SET_AXIS) == false)
             {
                 failReason("No response. Set Axis Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -481,7 +481,7 @@ namespace BrabeVia
             frmMain.cmbCycleTime.SelectedIndex = 2;
             frmMain.btnSetDC.PerformClick();
 
-            if (waitUntilResponse(0, 0, 3) == false)
+            if (waitUntilResponse(0, 0, ECMUSB.SET_DC) == false)
             {
                 failReason("No response. Set DC Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -499,7 +499,7 @@ namespace BrabeVia
 
                 Thread.Sleep(100);
 
-                if (waitUntilResponse(frmMain.DriveSlaves[0], 0, 6) == false)
+                if (waitUntilResponse(frmMain.DriveSlaves[0], 0, ECMUSB.DRIVE_MODE) == false)
                 {
                     failReason("No response. Set Drive Mode Fail.", Color.Red);
                     dr["Result"] = "Fail";
@@ -511,7 +511,7 @@ namespace BrabeVia
 
             waitUntilEnable(frmMain.btnOP);
             frmMain.btnOP.PerformClick();
-            if (waitUntilResponse(0, 1, 8) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_OPERATIONAL) == false)
             {
                 failReason("No response.Changed to OP Mode Fail...", Color.Red);
                 dr["Result"] = "Fail";
@@ -590,7 +590,7 @@ namespace BrabeVia
             Thread.Sleep(500);
             Application.DoEvents();
 
-            if (waitUntilResponse(0, 1, 4) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_SAFE_OP) == false)
             {
                 failReason("No response. Set Safe OP Mode Fail.", Color.Red);
                 dr["Result"] = "Fail";
@@ -604,7 +604,7 @@ namespace BrabeVia
             Thread.Sleep(100);
             Application.DoEvents();
 
-            if (waitUntilResponse(0, 1, 8) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_OPERATIONAL) == false)
             {
                 failReason("No response.Changed to OP Mode Fail...", Color.Red);
                 dr["Result"] = "Fail";
@@ -651,7 +651,7 @@ namespace BrabeVia
             frmMain.btnJog.PerformClick();
             Thread.Sleep(500);
 
-            if (waitUntilResponse(frmMain.DriveSlaves[0], 0, 21) == false)
+            if (waitUntilResponse(frmMain.DriveSlaves[0], 0, ECMUSB.CSP) == false)
             {
                 failReason("No response...Set CSP Fail", Color.Red);
                 dr["Result"] = "Fail";
@@ -689,7 +689,7 @@ namespace BrabeVia
             }
             frmMain.btnInit.PerformClick();
 
-            if (waitUntilResponse(0, 1, 1) == false)
+            if (waitUntilResponse(0, 1, ECMUSB.STATE_INIT) == false)
             {
                 failReason("No response.Changed to Init Mode Fail...", Color.Red);
                 dr["Result"] = "Fail";

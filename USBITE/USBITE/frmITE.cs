@@ -124,7 +124,7 @@ namespace BrabeVia
                 btnDisConn.Enabled = gbState.Enabled = gbMasterIO.Enabled = gbCRC.Enabled = true;
 
                 resetCmd();
-                ECMUSB.cmdData[0].CMD = 0xF0;
+                ECMUSB.cmdData[0].CMD = ECMUSB.GET_VER;
                 USBTx();
                 stateCheck = 2;
 
@@ -163,7 +163,7 @@ namespace BrabeVia
             slavesCheck = 1;
             checkTopology();
             resetCmd();
-            ECMUSB.cmdData[0].CMD = 0x02;
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_AXIS;
 
             for (ushort i = 0; i < 5; i++)
             {
@@ -189,18 +189,18 @@ namespace BrabeVia
             {
                 switch (slaveTypeSelected[i])
                 {
-                    case 0x00:
+                    case ECMUSB.DRIVE:
                         DriveSlaves[DriveCnt++] = (byte)(i + 1);
                         cbSlave.Items.Add((i + 1) + " (Drive)");
                         cbSlave2.Items.Add((i + 1) + " (Drive)");
                         break;
-                    case 0x01:
+                    case ECMUSB.IO:
                         cbSlave.Items.Add((i + 1) + " (IO)");
                         cbSlave2.Items.Add((i + 1) + " (IO)");
                         IOSlaves[IOCnt++] = (byte)(i + 1);
                         Topology[i / 8] += (UInt32)Math.Pow(16, (i % 8));
                         break;
-                    case 0x02:
+                    case ECMUSB.HSP:
                         HSPCnt++;
                         cbSlave.Items.Add((i + 1) + " (HSP)");
                         cbSlave2.Items.Add((i + 1) + " (HSP)");
@@ -233,7 +233,7 @@ namespace BrabeVia
 
         public static void resetCmd()
         {
-            for (int i = 0; i < 42; i++)
+            for (int i = 0; i < ECMUSB.DEF_MA_MAX; i++)
             {
                 ECMUSB.cmdData[i].CMD = ECMUSB.cmdData[i].Parm = 0;
                 ECMUSB.cmdData[i].Data1 = ECMUSB.cmdData[i].Data2 = 0;
@@ -266,9 +266,9 @@ namespace BrabeVia
 
             logMessage("Change to OP");
             resetCmd();
-            ECMUSB.cmdData[0].CMD = 1; //Change to OP state
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_STATE; //Change to OP state
             ECMUSB.cmdData[0].Parm = 0;
-            ECMUSB.cmdData[0].Data1 = 0x8;
+            ECMUSB.cmdData[0].Data1 = ECMUSB.STATE_OPERATIONAL;
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             requestedState = state.OP;
@@ -281,17 +281,17 @@ namespace BrabeVia
             UInt32 data1;
             switch (cmbDriveMode.Text)
             {
-                case "CSP": data1 = 8;btnJog.Visible = true; break;
-                case "CSV": data1 = 9;btnJog.Visible = false; break; 
-                case "CST": data1 = 10; btnJog.Visible = false; break;
+                case "CSP": data1 = ECMUSB.CSP_MODE;btnJog.Visible = true; break;
+                case "CSV": data1 = ECMUSB.CSV_MODE;btnJog.Visible = false; break; 
+                case "CST": data1 = ECMUSB.CST_MODE; btnJog.Visible = false; break;
                 default:
-                    data1 = 8;
+                    data1 = ECMUSB.CSP_MODE;
                     break;
             }
-            UInt32 data2 = (UInt32)(rbFreeRun.Checked ? 0 : 1);
+            UInt32 data2 = rbFreeRun.Checked ? ECMUSB.FREERUN : ECMUSB.DCSYNC;
             for (int i = 1; i < 41; i++)
             {
-                ECMUSB.cmdData[i].CMD = 6; //Set drive mode
+                ECMUSB.cmdData[i].CMD = ECMUSB.DRIVE_MODE; //Set drive mode
                 ECMUSB.cmdData[i].Parm = 0;
                 ECMUSB.cmdData[i].Data1 = data1;
                 ECMUSB.cmdData[i].Data2 = data2;
@@ -302,7 +302,7 @@ namespace BrabeVia
 
         private void btnSetDC_Click(object sender, EventArgs e)
         {
-            ECMUSB.cmdData[0].CMD = 3; //Set DC
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_DC; //Set DC
             ECMUSB.cmdData[0].Parm = 0;
             ECMUSB.cmdData[0].Data1 = UInt32.Parse(cmbCycleTime.Text);
             ECMUSB.cmdData[0].Data2 =UInt32.Parse( cmbOffset.Text) + (UInt32)(0x10000 * cmbDCMode.SelectedIndex) ;
@@ -314,9 +314,9 @@ namespace BrabeVia
         {
             logMessage("Change to PreOP");
             resetCmd();
-            ECMUSB.cmdData[0].CMD = 1; //Change to PreOP state
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_STATE; //Change to PreOP state
             ECMUSB.cmdData[0].Parm = 0;
-            ECMUSB.cmdData[0].Data1 = 0x2; //state
+            ECMUSB.cmdData[0].Data1 = ECMUSB.STATE_PRE_OP; //state
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             gbState.Enabled = false;
@@ -345,9 +345,9 @@ namespace BrabeVia
 
             logMessage("Change to SafeOP");
             resetCmd();
-            ECMUSB.cmdData[0].CMD = 1; //Change to SafeOP state
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_STATE; //Change to SafeOP state
             ECMUSB.cmdData[0].Parm = 0;
-            ECMUSB.cmdData[0].Data1 = 0x4;
+            ECMUSB.cmdData[0].Data1 = ECMUSB.STATE_SAFE_OP;
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             Thread.Sleep(10);
@@ -365,10 +365,10 @@ namespace BrabeVia
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
             for (int i = startSlave; i <= endSlave; i++)
             {
-                if (slaveTypeSelected[i - 1] == 0x01) continue;
-                if (slaveTypeSelected[i - 1] == 0xf) break;
+                if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                 if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
-                    ECMUSB.cmdData[i].CMD = 0x11;
+                    ECMUSB.cmdData[i].CMD = ECMUSB.SV_ON;
             }
             USBTx();
 
@@ -382,9 +382,9 @@ namespace BrabeVia
                     resetCmd();
                     for (int i = 1; i < 41; i++)
                     {
-                        if (slaveTypeSelected[i-1] == 0x00 || slaveTypeSelected[i-1] == 0x02 || slaveTypeSelected[i-1] == 0x03)
+                        if (slaveTypeSelected[i-1] == ECMUSB.DRIVE || slaveTypeSelected[i-1] == ECMUSB.HSP || slaveTypeSelected[i-1] == 0x03)
                         {
-                            ECMUSB.cmdData[i].CMD = 0x16;
+                            ECMUSB.cmdData[i].CMD = ECMUSB.CSV;
                             ECMUSB.cmdData[i].Data1 = 0; //Target velocity
                         }
                     }
@@ -406,10 +406,10 @@ namespace BrabeVia
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
             for (int i = startSlave; i <= endSlave; i++)
             {
-                if (slaveTypeSelected[i - 1] == 0x01) continue;
-                if (slaveTypeSelected[i - 1] == 0xf) break;
+                if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                 if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
-                    ECMUSB.cmdData[i].CMD = 0x12;
+                    ECMUSB.cmdData[i].CMD = ECMUSB.SV_OFF;
             }
             USBTx();
             logMessage(cbSlave2.Text + " Servo off");
@@ -431,11 +431,11 @@ namespace BrabeVia
             //Send first cyclic and Mode
             for (int i = startSlave; i <= endSlave; i++)
             {
-                if (slaveTypeSelected[i-1] == 0x01) continue;
-                if (slaveTypeSelected[i-1] == 0xf) break;
+                if (slaveTypeSelected[i-1] == ECMUSB.IO) continue;
+                if (slaveTypeSelected[i-1] == ECMUSB.None) break;
                 if (slaveTypeSelected[i-1] == slaveType || allSlaves)
                 {
-                    ECMUSB.cmdData[i].CMD = 0x15;
+                    ECMUSB.cmdData[i].CMD = ECMUSB.CSP;
                     ECMUSB.cmdData[i].Parm = 0;
                     ECMUSB.cmdData[i].Data1 = (UInt32)TargetPosition[i-1];
                     ECMUSB.cmdData[i].Data2 = slaveOutput1;
@@ -445,8 +445,8 @@ namespace BrabeVia
             {
                 for (int i = startSlave; i <= endSlave; i++)
                 {
-                    if (slaveTypeSelected[i-1] == 0x01) continue;
-                    if (slaveTypeSelected[i-1] == 0xf) break;
+                    if (slaveTypeSelected[i-1] == ECMUSB.IO) continue;
+                    if (slaveTypeSelected[i-1] == ECMUSB.None) break;
                     if (slaveTypeSelected[i-1] == slaveType || allSlaves)
                     {
                         TargetPosition[i - 1] += (int)CSP_Value;
@@ -478,9 +478,9 @@ namespace BrabeVia
         {
             logMessage("Change to Init");
             resetCmd();
-            ECMUSB.cmdData[0].CMD = 1; //Change to Init state
+            ECMUSB.cmdData[0].CMD = ECMUSB.SET_STATE; //Change to Init state
             ECMUSB.cmdData[0].Parm = 0;
-            ECMUSB.cmdData[0].Data1 = 0x1;
+            ECMUSB.cmdData[0].Data1 = ECMUSB.STATE_INIT;
             ECMUSB.cmdData[0].Data2 = 0x0;
             USBTx();
             gbState.Enabled = false;
@@ -524,7 +524,7 @@ namespace BrabeVia
                         cmbDriveMode.SelectedIndex = int.Parse(records[slaveTypeSelected.Length + 3]);
                         rbFreeRun.Checked = records[slaveTypeSelected.Length + 4] == "0";
                     }
-                    if (slaveTypeSelected[0] == 0xf) slaveTypeSelected[0] = 0;
+                    if (slaveTypeSelected[0] == ECMUSB.None) slaveTypeSelected[0] = ECMUSB.DRIVE;
                 }
                 catch (Exception ) { }
             }
@@ -544,32 +544,32 @@ namespace BrabeVia
             if (cbCSPCont.Checked) logMessage(cbSlave2.Text + " CSP - Start");
             else logMessage(cbSlave2.Text + " CSP - Stop");
 
-            ECMUSB.cmdData[0].CMD = 0x0;
+            ECMUSB.cmdData[0].CMD = ECMUSB.NOP;
             frmITE.motionSending = true;
 
             while (cbCSPCont.Checked)
             {
                 for (int i = startSlave; i <= endSlave; i++)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x01) continue;
-                    if (slaveTypeSelected[i - 1] == 0xf) break;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                     if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                     {
                         TargetPosition[i - 1] += (int)CSP_Value;
                         switch (cmbDriveMode.Text)
                         {
                             case "CSP":
-                                ECMUSB.cmdData[i].CMD = 0x15;
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CSP;
                                 ECMUSB.cmdData[i].Data1 = (UInt32)TargetPosition[i - 1]; //Target position
                                 ECMUSB.cmdData[i].Data2 = slaveOutput1;
                                 break;
                             case "CSV":
-                                ECMUSB.cmdData[i].CMD = 0x16;
-                                ECMUSB.cmdData[i].Data1 = (UInt32)(CSP_Value * (ulong)(slaveTypeSelected[i-1] == 0 ? 1000 : 1)); //Target Velocity
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CSV;
+                                ECMUSB.cmdData[i].Data1 = (UInt32)(CSP_Value * (ulong)(slaveTypeSelected[i-1] == ECMUSB.DRIVE ? 1000 : 1)); //Target Velocity
                                 ECMUSB.cmdData[i].Data2 = slaveOutput1;
                                 break;
                             case "CST":
-                                ECMUSB.cmdData[i].CMD = 0x17;
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CST;
                                 ECMUSB.cmdData[i].Data1 = CSP_Value; //Target Torque
                                 break;
                         }
@@ -579,7 +579,7 @@ namespace BrabeVia
                 //Clear SDO
                 if (SDOClear)
                 {
-                    ECMUSB.cmdData[41].CMD = 0;
+                    ECMUSB.cmdData[41].CMD = ECMUSB.NOP;
                     SDOClear = false;
                 }
                 SDOClear = ECMUSB.cmdData[41].CMD != 0;
@@ -600,10 +600,10 @@ namespace BrabeVia
                 for (int i = startSlave; i <= endSlave; i++)
                 {
                     if (slaveTypeSelected[i-1]==0x01) continue;
-                    if (slaveTypeSelected[i - 1] == 0xf) break;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                     if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                     {
-                        ECMUSB.cmdData[i].CMD = 0x16; //Change CSV
+                        ECMUSB.cmdData[i].CMD = ECMUSB.CSV; //Change CSV
                         ECMUSB.cmdData[i].Data1 = 0;//Target velocity
                     }
                 }
@@ -654,9 +654,9 @@ namespace BrabeVia
                 //Motion
                 for (int i = 1; i < 41; i++)
                 {
-                    if (slaveTypeSelected[i-1] == 0x00 || slaveTypeSelected[i-1] == 0x02 || slaveTypeSelected[i-1] == 0x03)
+                    if (slaveTypeSelected[i-1] == ECMUSB.DRIVE || slaveTypeSelected[i-1] == ECMUSB.HSP || slaveTypeSelected[i-1] == 0x03)
                     {
-                        ECMUSB.cmdData[i].CMD = 0x15;
+                        ECMUSB.cmdData[i].CMD = ECMUSB.CSP;
                         if (cmbDriveMode.Text == "CSP")
                         {
                             TargetPosition[i - 1] += PosCmd[i - 1, index];
@@ -665,7 +665,7 @@ namespace BrabeVia
                         }
                         else if (cmbDriveMode.Text == "CSV")
                         {
-                            ECMUSB.cmdData[i].CMD = 0x16;
+                            ECMUSB.cmdData[i].CMD = ECMUSB.CSV;
                             ECMUSB.cmdData[i].Data1 = (UInt32)PosCmd[i - 1, index]; //Target velocity
                             ECMUSB.cmdData[i].Data2 = slaveOutput1;
                         }
@@ -676,7 +676,7 @@ namespace BrabeVia
                 //Clear SDO
                 if (SDOClear)
                 {
-                    ECMUSB.cmdData[41].CMD = 0;
+                    ECMUSB.cmdData[41].CMD = ECMUSB.NOP;
                     SDOClear = false;
                 }
                 SDOClear = ECMUSB.cmdData[41].CMD != 0;
@@ -707,11 +707,11 @@ namespace BrabeVia
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
             for (int i = startSlave; i <= endSlave; i++)
             {
-                if (slaveTypeSelected[i - 1] == 0x01) continue;
-                if (slaveTypeSelected[i - 1] == 0xf) break;
+                if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                 if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                 {
-                    ECMUSB.cmdData[i].CMD = 0x19;
+                    ECMUSB.cmdData[i].CMD = ECMUSB.Abort_HOME;
                 }
             }
             USBTx();
@@ -727,14 +727,14 @@ namespace BrabeVia
             bool allSlaves;
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
 
-            ECMUSB.cmdData[41].CMD = 8; //Write SDO
+            ECMUSB.cmdData[41].CMD = ECMUSB.SDO_WR; //Write SDO
 
             try
             {
                 for (int i = startSlave; i <= endSlave; i++)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x01) continue;
-                    if (slaveTypeSelected[i - 1] == 0xf) break;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                     if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                     {
                         ECMUSB.cmdData[41].Parm = (ushort)(0x100 + i);
@@ -758,11 +758,11 @@ namespace BrabeVia
                 resetCmd();
                 for (int i = startSlave; i <= endSlave; i++)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x01) continue;
-                    if (slaveTypeSelected[i - 1] == 0xf) break;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                     if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
                     {
-                        ECMUSB.cmdData[i].CMD = 0x18;
+                        ECMUSB.cmdData[i].CMD = ECMUSB.GO_HOME;
                         homingSlave = i;
                     }
                 }
@@ -781,9 +781,9 @@ namespace BrabeVia
                 uint data1 = Convert.ToUInt32(cbOutput.Text, 16);
                 for (int i = 1; i < 41; i++)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x01)
+                    if (slaveTypeSelected[i - 1] == ECMUSB.IO)
                     {
-                        ECMUSB.cmdData[i].CMD = 0x14; //Change output state
+                        ECMUSB.cmdData[i].CMD = ECMUSB.IO_WR; //Change output state
                         ECMUSB.cmdData[i].Data1 = data1; //Output state
                         outputValue[counter++] = data1;
                     }
@@ -799,7 +799,7 @@ namespace BrabeVia
             if (!frmITE.motionSending) resetCmd();
             string stringObject = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
 
-            ECMUSB.cmdData[41].CMD = 7; //Read SDO
+            ECMUSB.cmdData[41].CMD = ECMUSB.SDO_RD; //Read SDO
             ECMUSB.cmdData[41].Parm = (ushort)(cbSlave.SelectedIndex + 1);
             ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16);
             if (!frmITE.motionSending) USBTx();
@@ -812,7 +812,7 @@ namespace BrabeVia
             string stringObject = (txtIndex.Text) + txtSubIndex.Text.PadLeft(4, '0');
             try
             {
-                ECMUSB.cmdData[41].CMD = 8; //Write SDO
+                ECMUSB.cmdData[41].CMD = ECMUSB.SDO_WR; //Write SDO
                 ECMUSB.cmdData[41].Parm = (ushort)(ushort.Parse(txtSize.Text) * 256 + cbSlave.SelectedIndex + 1);
                 ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16);
                 ECMUSB.cmdData[41].Data2 = (uint)int.Parse(txtValue.Text);
@@ -837,17 +837,17 @@ namespace BrabeVia
             if (cbSlave2.Text.EndsWith("Drive"))
             {
                 allSlaves = false;
-                slaveType = 0x00;
+                slaveType = ECMUSB.DRIVE;
             }
             else if (cbSlave2.Text.EndsWith("IO"))
             {
                 allSlaves = false;
-                slaveType = 0x01;
+                slaveType = ECMUSB.IO;
             }
             else if (cbSlave2.Text.EndsWith("HSP"))
             {
                 allSlaves = false;
-                slaveType = 0x02;
+                slaveType = ECMUSB.HSP;
             }
             else if (cbSlave2.Text.EndsWith("Step"))
             {
@@ -864,9 +864,9 @@ namespace BrabeVia
             slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
             for (int i = startSlave; i <= endSlave; i++)
             {
-                if (slaveTypeSelected[i - 1] == 0xf) break;
+                if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
                 if (slaveTypeSelected[i - 1] == slaveType || allSlaves)
-                    ECMUSB.cmdData[i].CMD = 0x10;
+                    ECMUSB.cmdData[i].CMD = ECMUSB.ALM_CLR;
             }
             USBTx();
             logMessage("Clear " + cbSlave2.Text + " alarm");
@@ -965,7 +965,7 @@ namespace BrabeVia
                 #region Collect CMD
                 if (slavesCheck > 0)
                 {
-                    if (cmd == 0x02)
+                    if (cmd == ECMUSB.SET_AXIS)
                     {
                         if (--slavesCheck == 0) logMessage(ECMUSB.respData[0].Data1 + " slaves found.");
                     }
@@ -974,7 +974,7 @@ namespace BrabeVia
                         if (slavesCheck == 1)
                         {
                             for (int i = 1; i <= 40; i++)
-                                if (slavesCheck == 1 && (slaveTypeSelected[i - 1] == 0x00 || slaveTypeSelected[i - 1] == 0x02 || slaveTypeSelected[i - 1] == 0x03) && (ECMUSB.respData[i].CMD & 0xFF) == 0x11)
+                                if (slavesCheck == 1 && (slaveTypeSelected[i - 1] == ECMUSB.DRIVE || slaveTypeSelected[i - 1] == ECMUSB.HSP || slaveTypeSelected[i - 1] == 0x03) && (ECMUSB.respData[i].CMD & 0xFF) == ECMUSB.SV_ON)
                                 {
                                     TargetPosition[i - 1] = (int)ECMUSB.respData[i].Data1;
                                 }
@@ -1001,7 +1001,7 @@ namespace BrabeVia
                 if (goHomeFinish)
                 {
                     for (int i = 1; i <= 40; i++)
-                        if (slaveTypeSelected[i - 1] == 0x00 || slaveTypeSelected[i - 1] == 0x02 || slaveTypeSelected[i - 1] == 0x03)
+                        if (slaveTypeSelected[i - 1] == ECMUSB.DRIVE || slaveTypeSelected[i - 1] == ECMUSB.HSP || slaveTypeSelected[i - 1] == 0x03)
                             TargetPosition[i - 1] = (int)ECMUSB.respData[i].Data1;
                     goHomeFinish = false;
                     btnAbortHome.Enabled = true;
@@ -1029,7 +1029,7 @@ namespace BrabeVia
             {
                 if (nowState == state.OP)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x00)
+                    if (slaveTypeSelected[i - 1] == ECMUSB.DRIVE)
                     {
                         result.Append("[" + i + "] CMD=0x" + Convert.ToString(ECMUSB.respData[i].CMD, 16).ToUpper()
                             + "\r\n[" + i + "] Statusword=0x" + Convert.ToString(ECMUSB.respData[i].Parm, 16).ToUpper()
@@ -1038,7 +1038,7 @@ namespace BrabeVia
                             + "\r\n[" + i + "] ALM Code =" + (ECMUSB.respData[i].Data2 / 65536).ToString() + "\r\n\r\n");
                     }
                     else
-                        if (slaveTypeSelected[i - 1] == 0x01)
+                        if (slaveTypeSelected[i - 1] == ECMUSB.IO)
                         {
                             result.Append("[" + i + "] CMD=0x" + Convert.ToString(ECMUSB.respData[i].CMD, 16).ToUpper()
                                 + "\r\n[" + i + "] Reserved=0x" + Convert.ToString(ECMUSB.respData[i].Parm, 16).ToUpper()
@@ -1046,7 +1046,7 @@ namespace BrabeVia
                                 + "\r\n[" + i + "] Reserved=" + ECMUSB.respData[i].Data2.ToString() + "\r\n\r\n");
                         }
                         else
-                            if (slaveTypeSelected[i - 1] == 0x02)
+                            if (slaveTypeSelected[i - 1] == ECMUSB.HSP)
                             {
                                 result.Append("[" + i + "] CMD=0x" + Convert.ToString(ECMUSB.respData[i].CMD, 16).ToUpper()
                                     + "\r\n[" + i + "] Statusword=0x" + Convert.ToString(ECMUSB.respData[i].Parm, 16).ToUpper()
@@ -1089,7 +1089,7 @@ namespace BrabeVia
         private void btnIOControl_Click(object sender, EventArgs e)
         {
             var frm = new frmIOControl(this);
-            for (int i = 0; i < 40; i++) if (slaveTypeSelected[i] == 0x01) frm.cbSlave.Items.Add((i + 1) + " (IO)");
+            for (int i = 0; i < 40; i++) if (slaveTypeSelected[i] == ECMUSB.IO) frm.cbSlave.Items.Add((i + 1) + " (IO)");
             frm.cbSlave.SelectedIndex = 0;
             frm.Show(this);
         }
@@ -1178,27 +1178,27 @@ namespace BrabeVia
                 slaveAnalysis(out allSlaves, out startSlave, out endSlave, out slaveType);
                 for (int i = startSlave; i <= endSlave; i++)
                 {
-                    if (slaveTypeSelected[i - 1] == 0x01) continue;
-                    if (slaveTypeSelected[i - 1] == 0xf) break;
-                    if (slaveTypeSelected[i - 1] == 0x02 && (slaveType == 2 || allSlaves))
+                    if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.None) break;
+                    if (slaveTypeSelected[i - 1] == ECMUSB.HSP && (slaveType == ECMUSB.HSP || allSlaves))
                     {
-                        ECMUSB.cmdData[i].CMD = 0x15;
+                        ECMUSB.cmdData[i].CMD = ECMUSB.CSP;
                         switch (cmbDriveMode.Text)
                         {
                             case "CSP":
-                                ECMUSB.cmdData[i].CMD = 0x15; //Target position
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CSP; //Target position
                                 ECMUSB.cmdData[i].Parm = 0;
                                 ECMUSB.cmdData[i].Data1 = (UInt32)TargetPosition[i - 1];
                                 ECMUSB.cmdData[i].Data2 = (UInt16)slaveOutput1;
                                 break;
                             case "CSV":
-                                ECMUSB.cmdData[i].CMD = 0x16; //Target Velocity
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CSV; //Target Velocity
                                 ECMUSB.cmdData[i].Parm = 0;
                                 ECMUSB.cmdData[i].Data1 = 0;
                                 ECMUSB.cmdData[i].Data2 = (UInt16)slaveOutput1;
                                 break;
                             case "CST":
-                                ECMUSB.cmdData[i].CMD = 0x16; //Target Torque
+                                ECMUSB.cmdData[i].CMD = ECMUSB.CSV; //Target Torque
                                 ECMUSB.cmdData[i].Parm = 0;
                                 ECMUSB.cmdData[i].Data1 = 0;
                                 ECMUSB.cmdData[i].Data2 = (UInt16)slaveOutput1;
@@ -1213,7 +1213,7 @@ namespace BrabeVia
         private void btnMasterI_Click(object sender, EventArgs e)
         {
             if (!frmITE.motionSending) resetCmd();
-            ECMUSB.cmdData[0].CMD = 0x21; //Get master IO
+            ECMUSB.cmdData[0].CMD = ECMUSB.LIO_RD; //Get master IO
             ECMUSB.cmdData[0].Data1 = 0;
             if (!frmITE.motionSending) USBTx();
         }
@@ -1224,7 +1224,7 @@ namespace BrabeVia
             try
             {
                 uint data1 = Convert.ToUInt32(txtOutputM.Text, 16);
-                ECMUSB.cmdData[0].CMD = 0x22; //Set master IO
+                ECMUSB.cmdData[0].CMD = ECMUSB.LIO_WR; //Set master IO
                 ECMUSB.cmdData[0].Data1 = data1;
                 if (!frmITE.motionSending) USBTx();
                 logMessage("Set Master output = 0x" + txtOutputM.Text);
