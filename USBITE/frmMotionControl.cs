@@ -209,20 +209,20 @@ namespace BrabeVia
             long target_2_count = 0;
             long target_3_count = 0;
 
-            long target_1_1_n, target_1_2_n, target_1_3_n;
-            target_1_1_n = long.Parse(txtAccTime11.Text) + long.Parse(txtConstTime11.Text) + long.Parse(txtAccTime13.Text);
+            long target_1_n, target_2_n, target_3_n;
+            target_1_n = long.Parse(txtAccTime11.Text) + long.Parse(txtConstTime11.Text) + long.Parse(txtAccTime13.Text);
             if (cbMiddle1.Checked == true)
-                target_1_1_n += long.Parse(txtAccTime12.Text) + long.Parse(txtConstTime12.Text);
+                target_1_n += long.Parse(txtAccTime12.Text) + long.Parse(txtConstTime12.Text);
 
-            target_1_2_n = long.Parse(txtAccTime21.Text) + long.Parse(txtConstTime21.Text) + long.Parse(txtAccTime23.Text);
+            target_2_n = long.Parse(txtAccTime21.Text) + long.Parse(txtConstTime21.Text) + long.Parse(txtAccTime23.Text);
             if (cbMiddle2.Checked == true)
-                target_1_2_n += long.Parse(txtAccTime22.Text) + long.Parse(txtConstTime22.Text);
+                target_2_n += long.Parse(txtAccTime22.Text) + long.Parse(txtConstTime22.Text);
 
-            target_1_3_n = long.Parse(txtAccTime31.Text) + long.Parse(txtConstTime31.Text) + long.Parse(txtAccTime33.Text);
+            target_3_n = long.Parse(txtAccTime31.Text) + long.Parse(txtConstTime31.Text) + long.Parse(txtAccTime33.Text);
             if (cbMiddle3.Checked == true)
-                target_1_3_n += long.Parse(txtAccTime32.Text) + long.Parse(txtConstTime32.Text);
+                target_3_n += long.Parse(txtAccTime32.Text) + long.Parse(txtConstTime32.Text);
 
-            max_Count = Math.Max(Math.Max(target_1_1_n, target_1_2_n), target_1_3_n);
+            max_Count = Math.Max(Math.Max(target_1_n, target_2_n), target_3_n);
             PosCmd = new int[40, max_Count];
 
             int[] slave_1_Cmd1 = new int[max_Count];

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Xunit;
 
 /// <summary>
-/// Jobs 1-16 of USBITE (12-byte frames) and of CMD (16-byte frames, job 19): each test drives the
+/// The jobs of frmITE in USBITE (12-byte frames) and in CMD (16-byte frames): each test drives the
 /// program's frmITE against the device stand-in and reads what the user sees.
 /// </summary>
 public class FrmITETests
