@@ -161,7 +161,7 @@ namespace BrabeVia
         /// <returns>送封包成功或失敗</returns>
         public static bool ECMUSBWriteTest()
         {
-            return ECMUSBWrite(cmdData, (DEF_MA_MAX * size - 1));
+            return ECMUSBWrite(cmdData, DEF_MA_MAX * size);
         }
     }
 }

@@ -187,13 +187,15 @@ namespace BrabeVia
 
         private void btnCount_Click(object sender, EventArgs e)
         {
-            motionPlanning();
+            try { motionPlanning(); }
+            catch (Exception) { MessageBox.Show("Input value error"); }
         }
 
         private void btnStart_Click(object sender, EventArgs e)
         {
             btnStart.Enabled = false;
-            motionPlanning();
+            try { motionPlanning(); }
+            catch (Exception) { btnStart.Enabled = true; MessageBox.Show("Input value error"); return; }
             do
             {
                 mainForm.Motion(PosCmd);

@@ -130,6 +130,7 @@ namespace BrabeVia
 
         private void btnStart_Click(object sender, EventArgs e)
         {
+            btnStart.Enabled = false;
             foreach (DataRow dr in testItems.Rows)
             {
                 if ((bool)dr["Selected"] == true)
@@ -147,6 +148,7 @@ namespace BrabeVia
                     }
                 }
             }
+            btnStart.Enabled = true;
         }
 
         private void testBasic(DataRow dr)

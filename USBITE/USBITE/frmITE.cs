@@ -731,6 +731,7 @@ namespace BrabeVia
 
             try
             {
+                uint homeOffset = (uint)int.Parse(txtHomeOffset.Text);
                 for (int i = startSlave; i <= endSlave; i++)
                 {
                     if (slaveTypeSelected[i - 1] == ECMUSB.IO) continue;
@@ -747,7 +748,7 @@ namespace BrabeVia
                         USBTx();
                         ECMUSB.cmdData[41].Parm = (ushort)(0x400 + i);
                         ECMUSB.cmdData[41].Data1 = 0x607C0000; // Homing offset
-                        ECMUSB.cmdData[41].Data2 = (uint)int.Parse(txtHomeOffset.Text);
+                        ECMUSB.cmdData[41].Data2 = homeOffset;
                         USBTx();
                         logMessage(cbSlave2.Text + " Set home mode = " + numHoming.Value + ", offset = " +txtHomeOffset.Text);
                     }
@@ -801,7 +802,8 @@ namespace BrabeVia
 
             ECMUSB.cmdData[41].CMD = ECMUSB.SDO_RD; //Read SDO
             ECMUSB.cmdData[41].Parm = (ushort)(cbSlave.SelectedIndex + 1);
-            ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16);
+            try { ECMUSB.cmdData[41].Data1 = Convert.ToUInt32(stringObject, 16); }
+            catch (Exception ) { MessageBox.Show("Error value"); return; }
             if (!frmITE.motionSending) USBTx();
             logMessage("Read " + cbSlave.Text + " 0x" + (txtIndex.Text) + ":" + (txtSubIndex.Text));
         }
@@ -1170,7 +1172,8 @@ namespace BrabeVia
 
         private void btnUpdateOutput_Click(object sender, EventArgs e)
         {
-            slaveOutput1 = Convert.ToUInt32(txtOutput1.Text, 16);
+            try { slaveOutput1 = Convert.ToUInt32(txtOutput1.Text, 16); }
+            catch (Exception ) { MessageBox.Show("Error output value"); return; }
             if (!frmITE.motionSending)
             {             
                 int startSlave, endSlave, slaveType;
