@@ -473,7 +473,7 @@ namespace BrabeVia
                                 ECMUSB.cmdData[i] = p;
                                 break;
                             case "CSV":
-                                p.CMD = 0x16; p.Parm = 0; p.Pulse1 = (uint)CSP_Value1; p.InOut1 = (ushort)slaveOutput1; p.Pulse2 = (uint)CSP_Value1; p.InOut2 = (ushort)slaveOutput2;
+                                p.CMD = 0x16; p.Parm = 0; p.Pulse1 = (uint)CSP_Value1; p.InOut1 = (ushort)slaveOutput1; p.Pulse2 = (uint)CSP_Value2; p.InOut2 = (ushort)slaveOutput2;
                                 ECMUSB.cmdData[i] = p;
                                 break;
                             case "CST":
@@ -836,6 +836,7 @@ namespace BrabeVia
             ECMUSB.cmdData[31].CMD = 8;
             try
             {
+                uint homeOffset = (uint)int.Parse(txtHomeOffset.Text);
                 for (int i = startSlave; i <= endSlave; i++)
                 {
                     if (slaveTypeSelected[i - 1] == 1) continue;
@@ -854,7 +855,7 @@ namespace BrabeVia
                         USBTx();
                         ECMUSB.cmdData[31].Parm = (ushort)(1024 + i);
                         ECMUSB.cmdData[31].Data1 = 0x607C * 65536; //Home Offset
-                        ECMUSB.cmdData[31].Data2 = (uint)int.Parse(txtHomeOffset.Text);
+                        ECMUSB.cmdData[31].Data2 = homeOffset;
                         USBTx();
                     }
 
@@ -870,7 +871,7 @@ namespace BrabeVia
                         USBTx();
                         ECMUSB.cmdData[31].Parm = (ushort)(1024 + i);
                         ECMUSB.cmdData[31].Data1 = 0x687C * 65536; //Home Offset
-                        ECMUSB.cmdData[31].Data2 = (uint)int.Parse(txtHomeOffset.Text);
+                        ECMUSB.cmdData[31].Data2 = homeOffset;
                         USBTx();
                     }
                     else if (slaveTypeSelected[i - 1] == 2 && (slaveType == 2 || allSlaves))
@@ -944,7 +945,15 @@ namespace BrabeVia
 
             ECMUSB.cmdData[31].CMD = 7;
             ECMUSB.cmdData[31].Parm = (ushort)(cbSlave.SelectedIndex + 1);
-            ECMUSB.cmdData[31].Data1 = Convert.ToUInt32(stringObject, 16);
+            try
+            {
+                ECMUSB.cmdData[31].Data1 = Convert.ToUInt32(stringObject, 16);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Error value");
+                return;
+            }
 
             if (!motionSending) USBTx();
             logMessage("Read " + cbSlave.Text + " 0x" + txtIndex.Text + ":" + txtSubIndex.Text);
@@ -1340,8 +1349,16 @@ namespace BrabeVia
         internal byte[] IOSlaves, DriveSlaves;
         private void btnUpdateOutput_Click(object sender, EventArgs e)
         {
-            slaveOutput1 = Convert.ToUInt32(txtOutput1.Text, 16);
-            slaveOutput2 = Convert.ToUInt32(txtOutput2.Text, 16);
+            try
+            {
+                slaveOutput1 = Convert.ToUInt32(txtOutput1.Text, 16);
+                slaveOutput2 = Convert.ToUInt32(txtOutput2.Text, 16);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Error output value");
+                return;
+            }
 
             if (!motionSending)
             {
